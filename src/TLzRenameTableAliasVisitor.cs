@@ -206,11 +206,38 @@ namespace SqlRewrite
             return TIBoolean.tbTrue;
         }
 
+        /// <summary>
+        /// A table holds no column reference; its own alias is renamed by the caller after the
+        /// visit.
+        /// </summary>
+        public TIBoolean InTable(TLzTable PExpr)
+        {
+            return TIBoolean.tbTrue;
+        }
+
+        /// <summary>
+        /// The WHERE condition is walked as InJoinedTable walks an ON condition.
+        /// </summary>
+        public TIBoolean InWhereClause(TLzCustomExpression PExpr, bool pIsTopLevel)
+        {
+            PExpr.PreOrderTraverse((pnode, pIsLeafNode) => RenameTableAlias(pnode, pIsLeafNode) == TIBoolean.tbTrue);
+            return TIBoolean.tbTrue;
+        }
+
+        /// <summary>
+        /// A join input is traced like any other table.
+        /// </summary>
+        public void SubTreeTrace(TLzTable PTable)
+        {
+            InTableFunction(PTable);
+        }
+
         public TIBoolean InAttr(TLz_Attr PAttr)
         {
-            // Qualified references whose prefix equals OldAlias are renamed. Unqualified ones get
-            // a prefix only when IsPrefixAliasIfNotAlready is set.
-            if (((PAttr.ObjectNameToken != null) && (OldAlias.Equals(PAttr.ObjectNameToken.AsText))) || ((PAttr.ObjectNameToken == null) && (IsPrefixAliasIfNotAlready)))
+            // Qualified references whose prefix equals TableName or OldAlias are renamed when they
+            // resolve to TopSql. Unqualified ones get a prefix only when IsPrefixAliasIfNotAlready
+            // is set.
+            if (((PAttr.ObjectNameToken != null) && (TableName.Equals(PAttr.ObjectNameToken.AsText) || OldAlias.Equals(PAttr.ObjectNameToken.AsText)) && IsResolvedToTopSql(PAttr.ObjectNameToken.AsText)) || ((PAttr.ObjectNameToken == null) && (IsPrefixAliasIfNotAlready)))
             {
                 if (PAttr.ObjectNameToken == null)
                 {
@@ -240,6 +267,30 @@ namespace SqlRewrite
                 }
             }
             return TIBoolean.tbTrue;
+        }
+
+        /// <summary>
+        /// Walks outward from CurrentSql, stopping at the first statement whose table list has
+        /// this name or alias. The reference resolves to TopSql only if the walk ends there, so a
+        /// nearer table with the same name keeps its reference.
+        /// </summary>
+        private bool IsResolvedToTopSql(string pName)
+        {
+            TCustomSqlStatement iterSql = CurrentSql;
+            while (iterSql != this.TopSql)
+            {
+                if (sqlrewrite.IsTableNameOrAliasInTableList(pName, iterSql.Tables))
+                    break;
+                if (iterSql.OwnerStmt != null)
+                {
+                    // The walk moves through parentNode, while OwnerStmt
+                    // is used only to decide whether to keep going.
+                    iterSql = iterSql.parentNode as TCustomSqlStatement;
+                }
+                else
+                    break;
+            }
+            return iterSql == this.TopSql;
         }
 
         public TIBoolean InFuncCall(TLz_FuncCall PExpr)
@@ -298,7 +349,7 @@ namespace SqlRewrite
                 }
                 else
                 {
-                    if (pExpr.DBVendor == TDbVendor.DbVOracle)
+                    if (pExpr.DBVendor == TDbVendor.DbvOracle)
                     {
                         if (pExpr.IsCube) return TIBoolean.tbTrue;
                     }
