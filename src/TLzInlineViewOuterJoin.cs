@@ -1,20 +1,23 @@
 using System.Collections.Generic;
-using SqlRewrite;
+
+using gudusoft.gsqlparser;
 
 namespace SqlRewrite
 {
     /// <summary>
-    /// An inline view together with the (+) predicates that outer-join it.
+    /// Links one inline view to the outer-join expressions made on it.
     /// </summary>
     public class TLzInlineViewOuterJoin
     {
-        public gudusoft.gsqlparser.TLzTable InlineView;
+        public TLzTable InlineView;
+        /// <summary>
+        /// Starts empty, so callers can add expressions without a null check.
+        /// </summary>
+        public List<TLzCustomExpression> OuterJoinExprs = new List<TLzCustomExpression>();
 
-        public List<gudusoft.gsqlparser.TLzCustomExpression> OuterJoinExprs = new List<gudusoft.gsqlparser.TLzCustomExpression>();
-
-    }
-    public class TLzInlineViewOuterJoinArray
-    {
-        public List<TLzInlineViewOuterJoin> InlineViewOuterJoins = new List<TLzInlineViewOuterJoin>();
+        public TLzInlineViewOuterJoin()
+        {
+            ;
+        }
     }
 }
