@@ -533,9 +533,9 @@ namespace SqlRewrite
                     if (LcExpr != null)
                     {
                         LcExpr.PreOrderTraverse(findOrExprVisitor);
-                        // Returns on the first leaf that has a WHERE but no OR, so later leaves
-                        // are not examined.
-                        if (NodesToBeRewrited.Count == 0) return;
+                        // A leaf with a WHERE but no OR ends the pass; the next pass goes on with
+                        // the next leaf.
+                        if (NodesToBeRewrited.Count == 0) break;
                         for (int j = iInnerResult; j < NodesToBeRewrited.Count; ++j)
                         {
                             if (j == NodesToBeRewrited.Count - 1) { iInnerResult = 0; } else { iInnerResult++; index--; }
@@ -1303,7 +1303,7 @@ namespace SqlRewrite
 
         private string getHint(string ppHint)
         {
-            return ppHint.Substring(4, ppHint.Length - 5);
+            return ppHint.Substring(3, ppHint.Length - 5);
         }
 
         /// <summary>
@@ -3690,8 +3690,8 @@ namespace SqlRewrite
         }
 
         /// <summary>
-        /// Collects comparison, IN and NOT IN predicates against subqueries. It skips those ORed
-        /// with an IS [NOT] NULL and subqueries built from set operators.
+        /// Collects "=", IN and NOT IN predicates against subqueries. It skips those ORed with an
+        /// IS [NOT] NULL and subqueries built from set operators.
         /// </summary>
         private bool findInSubQueryVisitor(gudusoft.gsqlparser.TLz_Node pnode, bool pIsLeafNode)
         {
@@ -3708,7 +3708,8 @@ namespace SqlRewrite
                     case gudusoft.gsqlparser.TLzOpType.tloComparison:
                     case gudusoft.gsqlparser.TLzOpType.tloIn:
                     case gudusoft.gsqlparser.TLzOpType.tloNotIn:
-                        if (((gudusoft.gsqlparser.TLzCustomExpression)(gudusoft.gsqlparser.TLz_Node)pExpr.rexpr).oper == gudusoft.gsqlparser.TLzOpType.tloSubquery)
+                        if (((gudusoft.gsqlparser.TLzCustomExpression)(gudusoft.gsqlparser.TLz_Node)pExpr.rexpr).oper == gudusoft.gsqlparser.TLzOpType.tloSubquery
+                            && ((pExpr.oper != gudusoft.gsqlparser.TLzOpType.tloComparison) || pExpr.opname.AsText.Equals("=")))
                         {
                             bool ViewOK = false;
                             if (pExpr.parentNode != null)
