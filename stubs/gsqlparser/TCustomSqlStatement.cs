@@ -48,7 +48,7 @@ namespace gudusoft.gsqlparser
     {
         public TLzTableList Tables = new TLzTableList(false);
         public TLzFieldList Fields = new TLzFieldList();
-        public TLzJoinList JoinTables = new TLzJoinList();
+        public TLzItemList<TLzJoin> JoinTables = new TLzItemList<TLzJoin>();
         public TLzCustomExpression WhereClause;
         public TLzGroupBy GroupbyClause;
         public TLzOrderBy OrderByClause;

@@ -472,24 +472,23 @@ namespace gudusoft.gsqlparser
         #region expressions
         TLzCustomExpression ParseExpr()
         {
-            TLzCustomExpression l = ParseAnd();
-            while (IsKw("or"))
-            {
-                TSourceToken op = sig[cur++];
-                TLzCustomExpression r = ParseAnd();
-                l = Expr(TLzOpType.tloOr, l.StartToken, r.EndToken, l, op, r);
-            }
-            return l;
+            return ParseBinary(ParseAnd, TLzOpType.tloOr, "or");
         }
 
         TLzCustomExpression ParseAnd()
         {
-            TLzCustomExpression l = ParseNot();
-            while (IsKw("and"))
+            return ParseBinary(ParseNot, TLzOpType.tloAnd, "and");
+        }
+
+        /// <summary>Left-associative operators of one precedence.</summary>
+        TLzCustomExpression ParseBinary(Func<TLzCustomExpression> pOperand, TLzOpType pOper, params string[] pOperators)
+        {
+            TLzCustomExpression l = pOperand();
+            while (Array.Exists(pOperators, o => IsKw(o)))
             {
                 TSourceToken op = sig[cur++];
-                TLzCustomExpression r = ParseNot();
-                l = Expr(TLzOpType.tloAnd, l.StartToken, r.EndToken, l, op, r);
+                TLzCustomExpression r = pOperand();
+                l = Expr(pOper, l.StartToken, r.EndToken, l, op, r);
             }
             return l;
         }
@@ -555,26 +554,7 @@ namespace gudusoft.gsqlparser
 
         TLzCustomExpression ParseAdditive()
         {
-            TLzCustomExpression l = ParseMultiplicative();
-            while (IsKw("+") || IsKw("-") || IsKw("||"))
-            {
-                TSourceToken op = sig[cur++];
-                TLzCustomExpression r = ParseMultiplicative();
-                l = Expr(TLzOpType.tloArithmetic, l.StartToken, r.EndToken, l, op, r);
-            }
-            return l;
-        }
-
-        TLzCustomExpression ParseMultiplicative()
-        {
-            TLzCustomExpression l = ParseUnary();
-            while (IsKw("*") || IsKw("/"))
-            {
-                TSourceToken op = sig[cur++];
-                TLzCustomExpression r = ParseUnary();
-                l = Expr(TLzOpType.tloArithmetic, l.StartToken, r.EndToken, l, op, r);
-            }
-            return l;
+            return ParseBinary(() => ParseBinary(ParseUnary, TLzOpType.tloArithmetic, "*", "/"), TLzOpType.tloArithmetic, "+", "-", "||");
         }
 
         TLzCustomExpression ParseUnary()

@@ -87,13 +87,13 @@ namespace gudusoft.gsqlparser
         public TLzCustomExpression OnCondition;
     }
 
-    public class TLzJoinItemList
+    public class TLzItemList<T>
     {
-        internal readonly List<TLzJoinItem> items = new List<TLzJoinItem>();
+        internal readonly List<T> items = new List<T>();
 
         public int Count() { return items.Count; }
 
-        public TLzJoinItem get_Items(int i) { return items[i]; }
+        public T get_Items(int i) { return items[i]; }
     }
 
     /// <summary>
@@ -102,16 +102,7 @@ namespace gudusoft.gsqlparser
     public class TLzJoin : TLz_Node
     {
         public TLzTable JoinTable;
-        public TLzJoinItemList JoinItems = new TLzJoinItemList();
-    }
-
-    public class TLzJoinList
-    {
-        internal readonly List<TLzJoin> items = new List<TLzJoin>();
-
-        public int Count() { return items.Count; }
-
-        public TLzJoin get_Items(int i) { return items[i]; }
+        public TLzItemList<TLzJoinItem> JoinItems = new TLzItemList<TLzJoinItem>();
     }
 
     public class TLzField : TLz_Node
