@@ -178,6 +178,18 @@ namespace gudusoft.gsqlparser
             return Make(new TLzClause { Body = pBody }, pKeyword, pBody.EndToken, pBody);
         }
 
+        /// <summary>
+        /// Starts statement s at its keyword: its nested statements belong to it, and its hint
+        /// slot follows the keyword.
+        /// </summary>
+        TSourceToken Begin(TCustomSqlStatement s, string pKeyword)
+        {
+            curStmt = s;
+            TSourceToken kw = Expect(pKeyword);
+            s.hint = HintSlot(kw);
+            return kw;
+        }
+
         TLzHintSlot HintSlot(TSourceToken pKeyword)
         {
             TLzHintSlot slot = new TLzHintSlot { Anchor = pKeyword };
@@ -255,10 +267,8 @@ namespace gudusoft.gsqlparser
             TSelectSqlStatement s = new TSelectSqlStatement();
             TCustomSqlStatement saveStmt = curStmt;
             TLzOwnerLocation saveLocation = curLocation;
-            curStmt = s;
+            TSourceToken kw = Begin(s, "select");
             curLocation = TLzOwnerLocation.tloNone;
-            TSourceToken kw = Expect("select");
-            s.hint = HintSlot(kw);
             if (!Accept("distinct") && !Accept("unique")) Accept("all");
             List<TLz_Node> fields = new List<TLz_Node>();
             TSourceToken start = Peek();
@@ -330,7 +340,8 @@ namespace gudusoft.gsqlparser
                 List<TLz_Node> parts = new List<TLz_Node> { j.JoinTable };
                 while (IsKw("join") || IsKw("inner") || IsKw("left") || IsKw("right") || IsKw("full") || IsKw("cross"))
                 {
-                    while (!Accept("join")) cur++;
+                    while (Accept("inner") || Accept("left") || Accept("right") || Accept("full") || Accept("outer") || Accept("cross")) { }
+                    Expect("join");
                     TLzJoinItem item = new TLzJoinItem { JoinTable = ParseTable(s) };
                     parts.Add(item.JoinTable);
                     if (Accept("on"))
@@ -417,14 +428,14 @@ namespace gudusoft.gsqlparser
         TInsertSqlStatement ParseInsert()
         {
             TInsertSqlStatement s = new TInsertSqlStatement();
-            curStmt = s;
-            TSourceToken kw = Expect("insert");
-            s.hint = HintSlot(kw);
+            TSourceToken kw = Begin(s, "insert");
             Expect("into");
             List<TLz_Node> parts = new List<TLz_Node> { s.hint, ParseTable(s) };
             if (IsKw("(") && !IsKw("select", 1))
             {
-                do cur++; while (!Accept(")"));
+                Expect("(");
+                do ExpectIdent(); while (Accept(","));
+                Expect(")");
             }
             if (Accept("values"))
             {
@@ -445,9 +456,7 @@ namespace gudusoft.gsqlparser
         TUpdateSqlStatement ParseUpdate()
         {
             TUpdateSqlStatement s = new TUpdateSqlStatement();
-            curStmt = s;
-            TSourceToken kw = Expect("update");
-            s.hint = HintSlot(kw);
+            TSourceToken kw = Begin(s, "update");
             List<TLz_Node> parts = new List<TLz_Node> { s.hint, ParseTable(s) };
             Expect("set");
             do parts.Add(ParseExpr()); while (Accept(","));
@@ -459,9 +468,7 @@ namespace gudusoft.gsqlparser
         TDeleteSqlStatement ParseDelete()
         {
             TDeleteSqlStatement s = new TDeleteSqlStatement();
-            curStmt = s;
-            TSourceToken kw = Expect("delete");
-            s.hint = HintSlot(kw);
+            TSourceToken kw = Begin(s, "delete");
             Accept("from");
             TLzTable t = ParseTable(s);
             s.whereClause = WhereClause(s);
