@@ -2096,12 +2096,11 @@ namespace SqlRewrite
         }
 
         /// <summary>
-        /// result starts true, so an unrecognised function or operator still reports success with
-        /// the text unchanged.
+        /// Reports success only when a branch rewrote the expression.
         /// </summary>
         private bool doRewriteSqlByRule7(gudusoft.gsqlparser.TSelectSqlStatement pSelect, gudusoft.gsqlparser.TLzCustomExpression pExpr)
         {
-            bool result = true;
+            bool result = false;
 
             gudusoft.gsqlparser.TLzCustomExpression oExpr = pExpr;
             gudusoft.gsqlparser.TLzCustomExpression LcAttrExpr, LcLExpr, LcRExpr;
@@ -2167,9 +2166,9 @@ namespace SqlRewrite
                     // The function is moved to the other operand: to_date(col,f) op v becomes col
                     // op to_char(v,f).
                     oExpr.AsText = fc.ArgAsTextByIndex(0) + oExpr.opname.AsText + " to_char(" + LcRExpr.AsText + "," + fc.ArgAsTextByIndex(1) + ")";
+                    pSelect.RawSqlText = pSelect.AsText;
+                    result = true;
                 }
-                pSelect.RawSqlText = pSelect.AsText;
-                result = true;
             }
             else if ("substr".Equals(fc.FunctionName, StringComparison.OrdinalIgnoreCase))
             {
@@ -3193,9 +3192,8 @@ namespace SqlRewrite
 
                 if ((leftColumnName.Length == 0) && (rightColumnName.Length == 0)) continue;
 
-                // Unlike rule 9 this uses OR, so one matching side is enough to decide the
-                // orientation.
-                if ((FindTableNameOrAlias(leftColumnName, pSelect.Tables) != 0) || (FindTableNameOrAlias(rightColumnName, LcSubQuery.Tables) != 0))
+                // As in rule 9, one side must name an outer table and the other a subquery table.
+                if ((FindTableNameOrAlias(leftColumnName, pSelect.Tables) != 0) && (FindTableNameOrAlias(rightColumnName, LcSubQuery.Tables) != 0))
                 {
                     if (index > 0) columnlist += ",";
                     columnlist += lattr.AsText;
@@ -3205,7 +3203,7 @@ namespace SqlRewrite
                     // The matched predicate is blanked in the subquery WHERE.
                     NodesToBeRewrited2[i].AsText = " ";
                 }
-                else if ((FindTableNameOrAlias(rightColumnName, pSelect.Tables) != 0) || (FindTableNameOrAlias(leftColumnName, LcSubQuery.Tables) != 0))
+                else if ((FindTableNameOrAlias(rightColumnName, pSelect.Tables) != 0) && (FindTableNameOrAlias(leftColumnName, LcSubQuery.Tables) != 0))
                 {
                     if (index > 0) columnlist += ",";
                     columnlist += rattr.AsText;

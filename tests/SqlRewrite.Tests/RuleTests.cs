@@ -72,6 +72,8 @@ namespace SqlRewrite.Tests
             "select * from emp a where a.dept_no in (select d.dept_no from dept d where d.loc = 'NY')")]
         [InlineData("select * from emp a where not exists (select 1 from dept d where d.dept_no = a.dept_no)",
             "select * from emp a where a.dept_no not in (select d.dept_no from dept d)")]
+        [InlineData("select * from emp a where exists (select 1 from dept d, loc l where d.loc_id = l.id and d.dept_no = a.dept_no and l.city = 'NY')",
+            "select * from emp a where a.dept_no in (select d.dept_no from dept d, loc l where d.loc_id = l.id and l.city = 'NY')")]
         public void Rule2_turns_exists_into_in(string sql, string expected)
         {
             AssertVariants(Rewrite(2, sql), new[] { expected });
@@ -116,9 +118,10 @@ namespace SqlRewrite.Tests
         [InlineData("select * from emp where to_char(hire_date, 'yyyymm') = '201101'",
             "select * from emp where hire_date>= to_date('201101','yyyymm') and hire_date< last_day(to_date('201101','yyyymm'))+1")]
         [InlineData("select * from emp where substr(ename, 1, 3) = 'SMI'", "select * from emp where ename like 'SMI' || '%'")]
-        public void Rule7_frees_the_column_from_its_function(string sql, string expected)
+        [InlineData("select * from emp where to_date(hire_str, 'yyyymmdd') between sysdate - 1 and sysdate")]
+        public void Rule7_frees_the_column_from_its_function(string sql, params string[] expected)
         {
-            AssertVariants(Rewrite(7, sql), new[] { expected });
+            AssertVariants(Rewrite(7, sql), expected);
         }
 
         [Fact]
