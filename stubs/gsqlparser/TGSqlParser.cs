@@ -10,12 +10,8 @@ namespace gudusoft.gsqlparser
         public string Text = "";
     }
 
-    public class TSqlStatementList
+    public class TSqlStatementList : TLzItemList<TCustomSqlStatement>
     {
-        internal readonly List<TCustomSqlStatement> items = new List<TCustomSqlStatement>();
-
-        public int Count() { return items.Count; }
-
         public TCustomSqlStatement get_Statements(int i) { return items[i]; }
     }
 
@@ -64,10 +60,10 @@ namespace gudusoft.gsqlparser
                     if (Accept(";")) continue;
                     curStmt = null;
                     curLocation = TLzOwnerLocation.tloNone;
-                    if (IsKw("select") || IsKw("(")) SqlStatements.items.Add(ParseQuery());
-                    else if (IsKw("insert")) SqlStatements.items.Add(ParseInsert());
-                    else if (IsKw("update")) SqlStatements.items.Add(ParseUpdate());
-                    else if (IsKw("delete")) SqlStatements.items.Add(ParseDelete());
+                    if (IsKw("select") || IsKw("(")) SqlStatements.Add(ParseQuery());
+                    else if (IsKw("insert")) SqlStatements.Add(ParseInsert());
+                    else if (IsKw("update")) SqlStatements.Add(ParseUpdate());
+                    else if (IsKw("delete")) SqlStatements.Add(ParseDelete());
                     else throw Error();
                     if (cur < sig.Count && !IsKw(";")) throw Error();
                 }
@@ -275,7 +271,7 @@ namespace gudusoft.gsqlparser
             do
             {
                 TLzField f = ParseField();
-                s.Fields.items.Add(f);
+                s.Fields.Add(f);
                 fields.Add(f);
             } while (Accept(","));
             s.selectList = Make(new TLz_Node(), start, Last, fields.ToArray());
@@ -351,9 +347,9 @@ namespace gudusoft.gsqlparser
                         curLocation = TLzOwnerLocation.tloTable;
                         parts.Add(item.OnCondition);
                     }
-                    j.JoinItems.items.Add(item);
+                    j.JoinItems.Add(item);
                 }
-                s.JoinTables.items.Add(Make(j, joinStart, Last, parts.ToArray()));
+                s.JoinTables.Add(Make(j, joinStart, Last, parts.ToArray()));
                 items.Add(j);
             } while (Accept(","));
             return Make(new TLz_Node(), start, Last, items.ToArray());

@@ -66,19 +66,11 @@ namespace gudusoft.gsqlparser
         }
     }
 
-    public class TLzTableList
+    public class TLzTableList : TLzItemList<TLzTable>
     {
-        readonly List<TLzTable> items = new List<TLzTable>();
-
         public TLzTableList(bool pOwnsObjects) { }
 
-        public int Count() { return items.Count; }
-
         public TLzTable get_Tables(int i) { return items[i]; }
-
-        public void Add(TLzTable pTable) { items.Add(pTable); }
-
-        public void Clear() { items.Clear(); }
     }
 
     public class TLzJoinItem
@@ -94,6 +86,10 @@ namespace gudusoft.gsqlparser
         public int Count() { return items.Count; }
 
         public T get_Items(int i) { return items[i]; }
+
+        public void Add(T pItem) { items.Add(pItem); }
+
+        public void Clear() { items.Clear(); }
     }
 
     /// <summary>
@@ -113,12 +109,8 @@ namespace gudusoft.gsqlparser
         public TLzAliasClause aliasclause;
     }
 
-    public class TLzFieldList
+    public class TLzFieldList : TLzItemList<TLzField>
     {
-        internal readonly List<TLzField> items = new List<TLzField>();
-
-        public int Count() { return items.Count; }
-
         public TLzField get_Fields(int i) { return items[i]; }
     }
 

@@ -156,19 +156,9 @@ namespace gudusoft.gsqlparser
         }
     }
 
-    public class TLz_List
+    public class TLz_List : TLzItemList<TLz_Node>
     {
-        readonly List<TLz_Node> items = new List<TLz_Node>();
-
         public TLz_List(TLz_Node pOwner) { }
-
-        public int Count() { return items.Count; }
-
-        public TLz_Node get_Items(int i) { return items[i]; }
-
-        public void Add(TLz_Node pNode) { items.Add(pNode); }
-
-        public void Clear() { items.Clear(); }
 
         public bool IsEmpty() { return items.Count == 0; }
     }
