@@ -52,7 +52,7 @@ namespace SqlRewrite
 
             for (i = 0; i < CurrentSql.Fields.Count(); ++i)
             {
-                if (CurrentSql.Fields.get_Fields(i).FieldType == TLzFieldType.tlfAttr)
+                if (CurrentSql.Fields.get_Fields(i).FieldType != TLzFieldType.tlfStar)
                 {
                     InResField(CurrentSql.Fields.get_Fields(i));
                 }
@@ -149,8 +149,8 @@ namespace SqlRewrite
 
         public TIBoolean InCustomExpression(TLzCustomExpression PExpr)
         {
-            // Only direct column and function expressions are renamed; compound expressions pass
-            // through unchanged.
+            // Columns and function arguments are renamed; a compound expression is walked as a
+            // WHERE condition is.
             switch (PExpr.oper)
             {
                 case TLzOpType.tloAttr:
@@ -163,6 +163,7 @@ namespace SqlRewrite
                     InFuncCall(PExpr.lexpr as TLz_FuncCall);
                     return TIBoolean.tbTrue;
                 default:
+                    PExpr.PreOrderTraverse((pnode, pIsLeafNode) => RenameTableAlias(pnode, pIsLeafNode) == TIBoolean.tbTrue);
                     return TIBoolean.tbTrue;
             }
         }
@@ -247,8 +248,9 @@ namespace SqlRewrite
                         {
                             // Tokens are inserted in reverse order at the same position, so the
                             // result reads alias then dot.
-                            PAttr.Container.InsertToken(PAttr.ObjectNameToken.posinlist, TSourceToken.CreateToken(TTokenType.ttqDot, -1, -1, "."));
-                            PAttr.Container.InsertToken(PAttr.ObjectNameToken.posinlist, TSourceToken.CreateToken(TTokenType.sqreserved, -1, -1, NewAlias));
+                            int columnPos = PAttr.ColumnNameToken.posinlist;
+                            PAttr.Container.InsertToken(columnPos, TSourceToken.CreateToken(TTokenType.ttqDot, -1, -1, "."));
+                            PAttr.Container.InsertToken(columnPos, TSourceToken.CreateToken(TTokenType.sqreserved, -1, -1, NewAlias));
                         }
                         else
                         {
@@ -353,6 +355,8 @@ namespace SqlRewrite
                     {
                         if (pExpr.IsCube) return TIBoolean.tbTrue;
                     }
+                    // Function arguments lie outside the walk, so they are visited here.
+                    if (pExpr.oper == TLzOpType.tloFunc) return InFuncCall(pExpr.lexpr as TLz_FuncCall);
                 }
             }
 

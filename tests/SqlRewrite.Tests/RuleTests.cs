@@ -62,6 +62,8 @@ namespace SqlRewrite.Tests
         [InlineData("select * from emp where emp.dept_no in (select dept_no from emp where sal > 10)",
             new[] { "select * from emp epi001 where exists (select 1 from emp where sal > 10 and epi001.dept_no = emp.dept_no)" })]
         [InlineData("select * from emp a where a.sal > (select s.sal from emp s where s.emp_no = 7)", new string[0])]
+        [InlineData("select a.sal + 1 from emp a join job j on a.job_id = j.job_id where nvl(a.x, 0) = 1 and a.dept_no in (select a.dept_no from dept a) group by a.sal + 1",
+            new[] { "select epi001.sal + 1 from emp epi001 join job j on epi001.job_id = j.job_id where nvl(epi001.x, 0) = 1 and exists (select 1 from dept a where epi001.dept_no = a.dept_no) group by epi001.sal + 1" })]
         public void Rule1_turns_in_not_in_and_equals_subqueries_into_exists(string sql, string[] expected)
         {
             AssertVariants(Rewrite(1, sql), expected);
@@ -164,6 +166,17 @@ namespace SqlRewrite.Tests
             AssertVariants(Rewrite(12, "select name, sal from emp e where sal = (select max(sal) from emp s where s.dept_no = e.dept_no)"), new[] {
                 "select name, sal from emp e where not exists (select 1 from emp s where s.dept_no = e.dept_no and e.sal<s.sal)",
                 "select name, sal from emp e,(select s.dept_no,max(sal) max_sal from emp s group by s.dept_no) epi001 where e.sal = epi001.max_sal and epi001.dept_no = e.dept_no" });
+        }
+
+        [Fact]
+        public void Alias_rename_prefixes_unqualified_columns_when_asked()
+        {
+            TGSqlParser parser = new TGSqlParser(Oracle);
+            parser.SqlText.Text = "select ename from emp where sal > 1";
+            parser.Parse();
+            TCustomSqlStatement sql = parser.SqlStatements.get_Statements(0);
+            new TLzRenameTableAliasVisitor(sql) { TopSql = sql, TableName = "emp", OldAlias = "", NewAlias = "e", IsPrefixAliasIfNotAlready = true }.go();
+            Assert.Equal("select e.ename from emp where e.sal > 1", sql.AsText);
         }
 
         [Theory]
