@@ -847,16 +847,17 @@ namespace SqlRewrite
                     if (LcExpr != null)
                     {
                         LcExpr.PreOrderTraverse(findNotExistsSubQueryVisitor);
-                        // Every candidate is rewritten within one parse. The text is restored
-                        // after each variant is emitted.
+                        // Every candidate is rewritten within one parse. The text of its NOT
+                        // parent, which the rewrite replaces, is restored after each variant is
+                        // emitted.
                         for (int j = 0; j < NodesToBeRewrited.Count; j++)
                         {
                             LcExpr2 = (gudusoft.gsqlparser.TLzCustomExpression)(gudusoft.gsqlparser.TLz_Node)NodesToBeRewrited[j];
-                            tmpstr = LcExpr2.AsText;
+                            tmpstr = LcExpr2.parentNode.AsText;
                             if (doRewriteSqlByRule9(gStmts[i], LcExpr2))
                             {
                                 results.Add(format(LcStmt.AsText, LcStmt.DBVendor));
-                                LcExpr2.AsText = tmpstr;
+                                LcExpr2.parentNode.AsText = tmpstr;
                             }
                         }
                     }
@@ -2119,9 +2120,10 @@ namespace SqlRewrite
             if ("to_char".Equals(fc.FunctionName, StringComparison.OrdinalIgnoreCase))
             {
                 // TO_CHAR(col,'yyyymm') = v becomes a month range: col >= to_date(v,'yyyymm') and
-                // col < last_day(to_date(v,'yyyymm'))+1.
+                // col < last_day(to_date(v,'yyyymm'))+1. Another comparison is left as it is.
                 if ("'yyyymm'".Equals(fc.ArgAsTextByIndex(1), StringComparison.OrdinalIgnoreCase))
                 {
+                    if ((oExpr.oper == gudusoft.gsqlparser.TLzOpType.tloComparison) && !oExpr.opname.AsText.Equals("=")) return result;
                     if (oExpr.oper == gudusoft.gsqlparser.TLzOpType.tloComparison)
                     {
                         oExpr.AsText = fc.ArgAsTextByIndex(0) + ">= to_date(" + LcRExpr.AsText + "," + fc.ArgAsTextByIndex(1) + ") and " + fc.ArgAsTextByIndex(0) + "< last_day(to_date(" + LcRExpr.AsText + "," + fc.ArgAsTextByIndex(1) + "))+1";
@@ -2172,11 +2174,15 @@ namespace SqlRewrite
             }
             else if ("substr".Equals(fc.FunctionName, StringComparison.OrdinalIgnoreCase))
             {
-                    // SUBSTR(col,1,n) = v becomes col LIKE v || '%'. The length argument is
-                    // dropped.
+                // SUBSTR(col,1,n) = v becomes col LIKE v || '%', which holds only for an equality,
+                // and for a literal v only when it has n characters.
+                string value = LcRExpr.AsText.Trim().Replace("''", "'");
+                if ((oExpr.oper == gudusoft.gsqlparser.TLzOpType.tloComparison) && oExpr.opname.AsText.Equals("=") && (!value.StartsWith("'") || (value.Length - 2).ToString().Equals(fc.ArgAsTextByIndex(2))))
+                {
                     oExpr.AsText = fc.ArgAsTextByIndex(0) + " like " + LcRExpr.AsText + " || '%'";
                     pSelect.RawSqlText = pSelect.AsText;
                     result = true;
+                }
             }
 
             return result;
@@ -3176,6 +3182,9 @@ namespace SqlRewrite
             string columnlist = "", selectcolumnlist = "";
             string leftColumnName, rightColumnName;
             bool isNotExists;
+            // Under NOT each correlation is left as an IS NOT NULL filter, as in rule 9, since NOT
+            // IN returns no rows once the subquery gives a NULL.
+            isNotExists = (pExpr.parentNode != null) && ((pExpr.parentNode as gudusoft.gsqlparser.TLzCustomExpression).oper == gudusoft.gsqlparser.TLzOpType.tloNot);
 
             for (int i = 0; i < NodesToBeRewrited2.Count; i++)
             {
@@ -3200,8 +3209,8 @@ namespace SqlRewrite
                     if (index > 0) selectcolumnlist += ",";
                     selectcolumnlist += rattr.AsText;
                     index++;
-                    // The matched predicate is blanked in the subquery WHERE.
-                    NodesToBeRewrited2[i].AsText = " ";
+                    // The matched predicate is blanked in the subquery WHERE, or made its filter.
+                    NodesToBeRewrited2[i].AsText = isNotExists ? rattr.AsText + " is not null" : " ";
                 }
                 else if ((FindTableNameOrAlias(rightColumnName, pSelect.Tables) != 0) && (FindTableNameOrAlias(leftColumnName, LcSubQuery.Tables) != 0))
                 {
@@ -3210,7 +3219,7 @@ namespace SqlRewrite
                     if (index > 0) selectcolumnlist += ",";
                     selectcolumnlist += lattr.AsText;
                     index++;
-                    NodesToBeRewrited2[i].AsText = " ";
+                    NodesToBeRewrited2[i].AsText = isNotExists ? lattr.AsText + " is not null" : " ";
                 }
             }
 

@@ -73,7 +73,7 @@ namespace SqlRewrite.Tests
         [InlineData("select * from emp a where exists (select 1 from dept d where d.dept_no = a.dept_no and d.loc = 'NY')",
             "select * from emp a where a.dept_no in (select d.dept_no from dept d where d.loc = 'NY')")]
         [InlineData("select * from emp a where not exists (select 1 from dept d where d.dept_no = a.dept_no)",
-            "select * from emp a where a.dept_no not in (select d.dept_no from dept d)")]
+            "select * from emp a where a.dept_no not in (select d.dept_no from dept d where d.dept_no is not null)")]
         [InlineData("select * from emp a where exists (select 1 from dept d, loc l where d.loc_id = l.id and d.dept_no = a.dept_no and l.city = 'NY')",
             "select * from emp a where a.dept_no in (select d.dept_no from dept d, loc l where d.loc_id = l.id and l.city = 'NY')")]
         public void Rule2_turns_exists_into_in(string sql, string expected)
@@ -121,6 +121,9 @@ namespace SqlRewrite.Tests
             "select * from emp where hire_date>= to_date('201101','yyyymm') and hire_date< last_day(to_date('201101','yyyymm'))+1")]
         [InlineData("select * from emp where substr(ename, 1, 3) = 'SMI'", "select * from emp where ename like 'SMI' || '%'")]
         [InlineData("select * from emp where to_date(hire_str, 'yyyymmdd') between sysdate - 1 and sysdate")]
+        [InlineData("select * from emp where to_char(hire_date, 'yyyymm') > '201101'")]
+        [InlineData("select * from emp where substr(ename, 1, 3) > 'SMI'")]
+        [InlineData("select * from emp where substr(ename, 1, 3) = 'SM'")]
         public void Rule7_frees_the_column_from_its_function(string sql, params string[] expected)
         {
             AssertVariants(Rewrite(7, sql), expected);
@@ -133,11 +136,15 @@ namespace SqlRewrite.Tests
                 "select p.pallet_id from \t(\t SELECT xdh.organization_id            AS organization_id, \t        xdpp.plan_batch_id             AS plan_batch_id, \t        'PALLET'                     AS packing_div, \t        xdpp.pallet_id                 AS pallet_id, \t        NULL                           AS box_id, \t        1                              AS packing_qty, \t        xdpp.packing_pallet_net_weight AS packing_nw, \t        xdpp.total_weight              AS packing_gw, \t        xdpp.pallet_qty                AS pallet_qty, \t        xdpp.attribute1                AS part_no, \t        xdpp.attribute2                AS part_cnt \t FROM   xxopsm_delivery_headers xdh, \t        xxopsm_dv_plt_packings xdpp \t WHERE  xdh.plan_batch_id = xdpp.plan_batch_id \t UNION  \t SELECT xdh.organization_id        AS organization_id, \t        xdb.plan_batch_id          AS plan_batch_id, \t        'BOX'                    AS packing_div, \t        NULL                       AS pallet_id, \t        xdb.to_box_no              AS box_id, \t        1                          AS packing_qty, \t        xdb.packing_box_net_weight AS packing_nw, \t        xdb.total_weight           AS packing_gw, \t        xdb.box_packing_qty        AS pallet_qty, \t        xdb.attribute1             AS part_no, \t        xdb.attribute2             AS part_cnt \t FROM   xxopsm_delivery_headers xdh, \t        xxopsm_delivery_boxes xdb \t WHERE  xdh.plan_batch_id = xdb.plan_batch_id \t        AND NOT EXISTS (SELECT 'x' \t                        FROM   xxopsm_delivery_headers xdh, \t                               xxopsm_dv_plt_packings xdpp \t                        WHERE  xdh.plan_batch_id = xdpp.plan_batch_id \t                               AND xdpp.plan_batch_id = xdb.plan_batch_id)) p where p.plan_batch_id = 1" });
         }
 
-        [Fact]
-        public void Rule9_turns_not_exists_into_not_in_with_hash_aj()
+        [Theory]
+        [InlineData("select * from emp a where not exists (select 1 from dept d where d.dept_no = a.dept_no)",
+            "select * from emp a where a.dept_no is not null and a.dept_no not in (select /*+ HASH_AJ */ d.dept_no from dept d where d.dept_no is not null)")]
+        [InlineData("select * from emp a where not exists (select 1 from dept d where d.dept_no = a.dept_no) and not exists (select 1 from job j where j.job_id = a.job_id)",
+            "select * from emp a where a.dept_no is not null and a.dept_no not in (select /*+ HASH_AJ */ d.dept_no from dept d where d.dept_no is not null) and not exists (select 1 from job j where j.job_id = a.job_id)",
+            "select * from emp a where not exists (select 1 from dept d where d.dept_no = a.dept_no) and a.job_id is not null and a.job_id not in (select /*+ HASH_AJ */ j.job_id from job j where j.job_id is not null)")]
+        public void Rule9_turns_not_exists_into_not_in_with_hash_aj(string sql, params string[] expected)
         {
-            AssertVariants(Rewrite(9, "select * from emp a where not exists (select 1 from dept d where d.dept_no = a.dept_no)"), new[] {
-                "select * from emp a where a.dept_no is not null and a.dept_no not in (select /*+ HASH_AJ */ d.dept_no from dept d where d.dept_no is not null)" });
+            AssertVariants(Rewrite(9, sql), expected);
         }
 
         [Fact]
