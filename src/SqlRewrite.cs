@@ -1179,7 +1179,8 @@ namespace SqlRewrite
                                 if (aTable != null) attr.AsText = aTable.DisplayName + "." + attr.AsText;
                             }
                         }
-                        string WhereCondition = "select 1 from " + LcSelect.FromClauseText + " where " + LcSelect.WhereClauseText + " and " + LcExpr.lexpr.AsText + LcRightOper + LcSelect.Tables.get_Tables(0).DisplayName + "." + fc.ArgAsTextByIndex(0);
+                        // An OR is bracketed, so the added comparison holds for each of its operands.
+                        string WhereCondition = "select 1 from " + LcSelect.FromClauseText + " where " + ((whereClause.oper == gudusoft.gsqlparser.TLzOpType.tloOr) ? "(" + LcSelect.WhereClauseText + ")" : LcSelect.WhereClauseText) + " and " + LcExpr.lexpr.AsText + LcRightOper + (fc.ArgAsTextByIndex(0).Contains(".") ? "" : LcSelect.Tables.get_Tables(0).DisplayName + ".") + fc.ArgAsTextByIndex(0);
                         // IsParseAfterSetValue is false so the replacement text is kept verbatim
                         // rather than re-parsed into the tree.
                         LcExpr.IsParseAfterSetValue = false;
@@ -1190,8 +1191,8 @@ namespace SqlRewrite
                         if (LcField.aliasclause == null)
                         {
                             // With no alias a synthetic one such as max_sal is used. The function
-                            // call text itself is not usable as an alias.
-                            fieldAlias = fc.FunctionName + "_" + fc.ArgAsTextByIndex(0);
+                            // call text itself is not usable as an alias, nor is a column's prefix.
+                            fieldAlias = fc.FunctionName + "_" + fc.ArgAsTextByIndex(0).Substring(fc.ArgAsTextByIndex(0).LastIndexOf('.') + 1);
                         }
 
                         string NewW = "select ";
@@ -1675,7 +1676,10 @@ namespace SqlRewrite
                     case gudusoft.gsqlparser.TLzOpType.tloNotIn:
 
                         pExpr.IsVisitSubTree = false;
+                        // The columns recorded for a predicate that is no join are not grouped by.
+                        int selfColumnCount = NodesToBeRewrited3.Count;
                         if (isJoinedColumnExpr12(pExpr, gCurrentSql.Tables, gParentSql.Tables)) NodesToBeRewrited2.Add(pExpr);
+                        else NodesToBeRewrited3.RemoveRange(selfColumnCount, NodesToBeRewrited3.Count - selfColumnCount);
                         break;
                     case gudusoft.gsqlparser.TLzOpType.tloAnd:
                     case gudusoft.gsqlparser.TLzOpType.tloOr:
@@ -2896,6 +2900,8 @@ namespace SqlRewrite
                         attr.relname.AsText = attr.relname.PrevSourceCode;
                     }
                 }
+                // An OR is bracketed, so the join condition holds for each of its operands.
+                if ((LcStmt.WhereClause != null) && (LcStmt.WhereClause.oper == gudusoft.gsqlparser.TLzOpType.tloOr)) LcStmt.WhereClauseText = "(" + LcStmt.WhereClauseText + ")";
                 if (LcStmt.WhereClauseText.Length > 0) LcStmt.WhereClauseText = LcStmt.WhereClauseText + " and ";
                 LcStmt.WhereClauseText = LcStmt.WhereClauseText + joinCondition;
             }
@@ -3387,6 +3393,8 @@ namespace SqlRewrite
             LcSubQuery.SelectClauseText = "1";
             if (LcSubQuery.WhereClause != null)
             {
+                // An OR is bracketed, so the correlation holds for each of its operands.
+                if (LcSubQuery.WhereClause.oper == gudusoft.gsqlparser.TLzOpType.tloOr) LcSubQuery.WhereClauseText = "(" + LcSubQuery.WhereClauseText + ")";
                 LcSubQuery.WhereClauseText = LcSubQuery.WhereClauseText + " and ";
             }
             LcSubQuery.WhereClauseText = LcSubQuery.WhereClauseText + condition;

@@ -62,6 +62,8 @@ namespace SqlRewrite.Tests
         [InlineData("select * from emp where emp.dept_no in (select dept_no from emp where sal > 10)",
             new[] { "select * from emp epi001 where exists (select 1 from emp where sal > 10 and epi001.dept_no = emp.dept_no)" })]
         [InlineData("select * from emp a where a.sal > (select s.sal from emp s where s.emp_no = 7)", new string[0])]
+        [InlineData("select * from emp a where a.dept_no in (select dept_no from dept where loc = 'NY' or loc = 'LA')",
+            new[] { "select * from emp a where exists (select 1 from dept where (loc = 'NY' or loc = 'LA') and a.dept_no = dept.dept_no)" })]
         [InlineData("select a.sal + 1 from emp a join job j on a.job_id = j.job_id where nvl(a.x, 0) = 1 and a.dept_no in (select a.dept_no from dept a) group by a.sal + 1",
             new[] { "select epi001.sal + 1 from emp epi001 join job j on epi001.job_id = j.job_id where nvl(epi001.x, 0) = 1 and exists (select 1 from dept a where epi001.dept_no = a.dept_no) group by epi001.sal + 1" })]
         public void Rule1_turns_in_not_in_and_equals_subqueries_into_exists(string sql, string[] expected)
@@ -81,13 +83,18 @@ namespace SqlRewrite.Tests
             AssertVariants(Rewrite(2, sql), new[] { expected });
         }
 
-        [Fact]
-        public void Rule3_splits_an_outer_join_to_an_inline_view()
+        [Theory]
+        [InlineData("select a.emp_no, v.dept_name from emp a, (select d.dept_no, d.dept_name from dept d, loc l where d.loc_id = l.loc_id) v where a.dept_no = v.dept_no(+) and a.sal > 100",
+            "select /*+ NO_MERGE(v)  USE_HASH(v) */ a.emp_no, v.dept_name from emp a, (select d.dept_no, d.dept_name from dept d, loc l where d.loc_id = l.loc_id) v where a.dept_no = v.dept_no(+) and a.sal > 100",
+            "select /*+ PUSH_PRED(v) */ a.emp_no, v.dept_name from emp a, (select d.dept_no, d.dept_name from dept d, loc l where d.loc_id = l.loc_id) v where a.dept_no = v.dept_no(+) and a.sal > 100",
+            "select a.emp_no, v.dept_name from emp a, (select d.dept_no, d.dept_name from dept d, loc l where d.loc_id = l.loc_id) v where a.dept_no = v.dept_no and a.sal > 100 union all select a.emp_no,null dept_name from emp a where a.sal > 100 and not exists (select 1 from dept d, loc l where d.loc_id = l.loc_id and a.dept_no = d.dept_no)")]
+        [InlineData("select a.emp_no, v.dept_name from emp a, (select d.dept_no, d.dept_name from dept d, loc l where d.loc_id = l.loc_id or l.city = 'B') v where a.dept_no = v.dept_no(+)",
+            "select /*+ NO_MERGE(v)  USE_HASH(v) */ a.emp_no, v.dept_name from emp a, (select d.dept_no, d.dept_name from dept d, loc l where d.loc_id = l.loc_id or l.city = 'B') v where a.dept_no = v.dept_no(+)",
+            "select /*+ PUSH_PRED(v) */ a.emp_no, v.dept_name from emp a, (select d.dept_no, d.dept_name from dept d, loc l where d.loc_id = l.loc_id or l.city = 'B') v where a.dept_no = v.dept_no(+)",
+            "select a.emp_no, v.dept_name from emp a, (select d.dept_no, d.dept_name from dept d, loc l where d.loc_id = l.loc_id or l.city = 'B') v where a.dept_no = v.dept_no union all select a.emp_no,null dept_name from emp a where not exists (select 1 from dept d, loc l where (d.loc_id = l.loc_id or l.city = 'B') and a.dept_no = d.dept_no)")]
+        public void Rule3_splits_an_outer_join_to_an_inline_view(string sql, params string[] expected)
         {
-            AssertVariants(Rewrite(3, "select a.emp_no, v.dept_name from emp a, (select d.dept_no, d.dept_name from dept d, loc l where d.loc_id = l.loc_id) v where a.dept_no = v.dept_no(+) and a.sal > 100"), new[] {
-                "select /*+ NO_MERGE(v)  USE_HASH(v) */ a.emp_no, v.dept_name from emp a, (select d.dept_no, d.dept_name from dept d, loc l where d.loc_id = l.loc_id) v where a.dept_no = v.dept_no(+) and a.sal > 100",
-                "select /*+ PUSH_PRED(v) */ a.emp_no, v.dept_name from emp a, (select d.dept_no, d.dept_name from dept d, loc l where d.loc_id = l.loc_id) v where a.dept_no = v.dept_no(+) and a.sal > 100",
-                "select a.emp_no, v.dept_name from emp a, (select d.dept_no, d.dept_name from dept d, loc l where d.loc_id = l.loc_id) v where a.dept_no = v.dept_no and a.sal > 100 union all select a.emp_no,null dept_name from emp a where a.sal > 100 and not exists (select 1 from dept d, loc l where d.loc_id = l.loc_id and a.dept_no = d.dept_no)" });
+            AssertVariants(Rewrite(3, sql), expected);
         }
 
         [Fact]
@@ -167,12 +174,16 @@ namespace SqlRewrite.Tests
             AssertVariants(r, new[] { expected });
         }
 
-        [Fact]
-        public void Rule12_rewrites_a_correlated_max_subquery()
+        [Theory]
+        [InlineData("select name, sal from emp e where sal = (select max(sal) from emp s where s.dept_no = e.dept_no)",
+            "select name, sal from emp e where not exists (select 1 from emp s where s.dept_no = e.dept_no and e.sal<s.sal)",
+            "select name, sal from emp e,(select s.dept_no,max(sal) max_sal from emp s group by s.dept_no) epi001 where e.sal = epi001.max_sal and epi001.dept_no = e.dept_no")]
+        [InlineData("select name, sal from emp e where sal = (select max(s.sal) from emp s where s.dept_no = e.dept_no and s.job = 'X')",
+            "select name, sal from emp e where not exists (select 1 from emp s where s.dept_no = e.dept_no and s.job = 'X' and e.sal<s.sal)",
+            "select name, sal from emp e,(select s.dept_no,max(s.sal) max_sal from emp s where s.job = 'X' group by s.dept_no) epi001 where e.sal = epi001.max_sal and epi001.dept_no = e.dept_no")]
+        public void Rule12_rewrites_a_correlated_max_subquery(string sql, params string[] expected)
         {
-            AssertVariants(Rewrite(12, "select name, sal from emp e where sal = (select max(sal) from emp s where s.dept_no = e.dept_no)"), new[] {
-                "select name, sal from emp e where not exists (select 1 from emp s where s.dept_no = e.dept_no and e.sal<s.sal)",
-                "select name, sal from emp e,(select s.dept_no,max(sal) max_sal from emp s group by s.dept_no) epi001 where e.sal = epi001.max_sal and epi001.dept_no = e.dept_no" });
+            AssertVariants(Rewrite(12, sql), expected);
         }
 
         [Fact]
