@@ -387,7 +387,7 @@ namespace SqlRewrite
                         // This uses the same revisit scheme as rule 1, keyed on the inline-view
                         // list instead of the candidate nodes.
                         if (j == InlineViewOuterJoins.Count - 1) { loop = 0; } else { loop++; iInnerResult--; }
-                        if (doRewriteSqlByRule3_new(LcSelect, (TLzInlineViewOuterJoin)InlineViewOuterJoins[j]))
+                        if (doRewriteSqlByRule3_new(LcSelect, InlineViewOuterJoins[j]))
                         {
                             results.Add(format(LcSql.AsText, LcSql.DBVendor));
                         }
@@ -852,7 +852,7 @@ namespace SqlRewrite
                         // emitted.
                         for (int j = 0; j < NodesToBeRewrited.Count; j++)
                         {
-                            LcExpr2 = (gudusoft.gsqlparser.TLzCustomExpression)(gudusoft.gsqlparser.TLz_Node)NodesToBeRewrited[j];
+                            LcExpr2 = (gudusoft.gsqlparser.TLzCustomExpression)NodesToBeRewrited[j];
                             tmpstr = LcExpr2.parentNode.AsText;
                             if (doRewriteSqlByRule9(gStmts[i], LcExpr2))
                             {
@@ -1140,7 +1140,7 @@ namespace SqlRewrite
                         LcExpr = NodesToBeRewrited[j] as gudusoft.gsqlparser.TLzCustomExpression;
 
                         // The right side is a subquery expression whose lexpr is the SELECT.
-                        gudusoft.gsqlparser.TSelectSqlStatement LcSelect = ((gudusoft.gsqlparser.TLzCustomExpression)(gudusoft.gsqlparser.TLz_Node)LcExpr.rexpr).lexpr as gudusoft.gsqlparser.TSelectSqlStatement;
+                        gudusoft.gsqlparser.TSelectSqlStatement LcSelect = ((gudusoft.gsqlparser.TLzCustomExpression)LcExpr.rexpr).lexpr as gudusoft.gsqlparser.TSelectSqlStatement;
                         gCurrentSql = LcSelect;
                         gParentSql = gStmts[i];
                         // The alias must be unique across the parent tree because the grouped view
@@ -1280,7 +1280,7 @@ namespace SqlRewrite
                     case gudusoft.gsqlparser.TLzOpType.tloComparison:
                         if (pExpr.opname.AsText.Equals("="))
                         {
-                            if (((gudusoft.gsqlparser.TLzCustomExpression)(gudusoft.gsqlparser.TLz_Node)pExpr.rexpr).oper == gudusoft.gsqlparser.TLzOpType.tloSubquery)
+                            if (((gudusoft.gsqlparser.TLzCustomExpression)pExpr.rexpr).oper == gudusoft.gsqlparser.TLzOpType.tloSubquery)
                                 NodesToBeRewrited.Add(pExpr);
                             pExpr.IsVisitSubTree = false;
                         }
@@ -1612,7 +1612,7 @@ namespace SqlRewrite
             }
 
             if (!breturn) return breturn;
-            if ((pExpr.oper == gudusoft.gsqlparser.TLzOpType.tloIn) && (((gudusoft.gsqlparser.TLzCustomExpression)(gudusoft.gsqlparser.TLz_Node)pExpr.rexpr).oper == gudusoft.gsqlparser.TLzOpType.tloSubquery)) return breturn;
+            if ((pExpr.oper == gudusoft.gsqlparser.TLzOpType.tloIn) && (((gudusoft.gsqlparser.TLzCustomExpression)pExpr.rexpr).oper == gudusoft.gsqlparser.TLzOpType.tloSubquery)) return breturn;
 
             breturn = false;
 
@@ -1875,7 +1875,7 @@ namespace SqlRewrite
             }
 
             // For IN (subquery) only the left side is wrapped.
-            if ((pExpr.oper == gudusoft.gsqlparser.TLzOpType.tloIn) && (((gudusoft.gsqlparser.TLzCustomExpression)(gudusoft.gsqlparser.TLz_Node)pExpr.rexpr).oper == gudusoft.gsqlparser.TLzOpType.tloSubquery)) return result;
+            if ((pExpr.oper == gudusoft.gsqlparser.TLzOpType.tloIn) && (((gudusoft.gsqlparser.TLzCustomExpression)pExpr.rexpr).oper == gudusoft.gsqlparser.TLzOpType.tloSubquery)) return result;
 
             gAttrExprList.Clear();
             rexpr.PreOrderTraverse(findAttrExprVisitor);
@@ -2004,8 +2004,8 @@ namespace SqlRewrite
 
             for (int i = 0; i < NodesToBeRewrited2.Count; i++)
             {
-                lexpr = ((gudusoft.gsqlparser.TLzCustomExpression)(gudusoft.gsqlparser.TLz_Node)NodesToBeRewrited2[i]).lexpr as gudusoft.gsqlparser.TLzCustomExpression;
-                rexpr = ((gudusoft.gsqlparser.TLzCustomExpression)(gudusoft.gsqlparser.TLz_Node)NodesToBeRewrited2[i]).rexpr as gudusoft.gsqlparser.TLzCustomExpression;
+                lexpr = ((gudusoft.gsqlparser.TLzCustomExpression)NodesToBeRewrited2[i]).lexpr as gudusoft.gsqlparser.TLzCustomExpression;
+                rexpr = ((gudusoft.gsqlparser.TLzCustomExpression)NodesToBeRewrited2[i]).rexpr as gudusoft.gsqlparser.TLzCustomExpression;
                 if ((lexpr == null) || (rexpr == null)) continue;
                 if ((lexpr.oper != gudusoft.gsqlparser.TLzOpType.tloAttr) || (rexpr.oper != gudusoft.gsqlparser.TLzOpType.tloAttr)) continue;
                 lattr = lexpr.lexpr as gudusoft.gsqlparser.TLz_Attr;
@@ -2032,7 +2032,7 @@ namespace SqlRewrite
                     }
                     selectcolumnlist = selectcolumnlist + rattr.AsText;
                     index++;
-                    ((gudusoft.gsqlparser.TLzCustomExpression)(gudusoft.gsqlparser.TLz_Node)NodesToBeRewrited2[i]).AsText = rattr.AsText + " is not null";
+                    NodesToBeRewrited2[i].AsText = rattr.AsText + " is not null";
                 }
                 else if ((FindTableNameOrAlias(rightColumnName, pSelect.Tables) != 0) && (FindTableNameOrAlias(leftColumnName, LcSubQuery.Tables) != 0))
                 {
@@ -2048,7 +2048,7 @@ namespace SqlRewrite
                     }
                     selectcolumnlist = selectcolumnlist + lattr.AsText;
                     index++;
-                    ((gudusoft.gsqlparser.TLzCustomExpression)(gudusoft.gsqlparser.TLz_Node)NodesToBeRewrited2[i]).AsText = lattr.AsText + " is not null";
+                    NodesToBeRewrited2[i].AsText = lattr.AsText + " is not null";
                 }
             }
 
@@ -2107,10 +2107,9 @@ namespace SqlRewrite
         {
             bool result = false;
 
-            gudusoft.gsqlparser.TLzCustomExpression oExpr = pExpr;
             gudusoft.gsqlparser.TLzCustomExpression LcAttrExpr, LcLExpr, LcRExpr;
-            LcLExpr = oExpr.lexpr as gudusoft.gsqlparser.TLzCustomExpression;
-            LcRExpr = oExpr.rexpr as gudusoft.gsqlparser.TLzCustomExpression;
+            LcLExpr = pExpr.lexpr as gudusoft.gsqlparser.TLzCustomExpression;
+            LcRExpr = pExpr.rexpr as gudusoft.gsqlparser.TLzCustomExpression;
             if (LcLExpr.oper == gudusoft.gsqlparser.TLzOpType.tloFunc)
                 LcAttrExpr = LcLExpr;
             else
@@ -2127,14 +2126,14 @@ namespace SqlRewrite
                 // col < last_day(to_date(v,'yyyymm'))+1. Another comparison is left as it is.
                 if ("'yyyymm'".Equals(fc.ArgAsTextByIndex(1), StringComparison.OrdinalIgnoreCase))
                 {
-                    if ((oExpr.oper == gudusoft.gsqlparser.TLzOpType.tloComparison) && !oExpr.opname.AsText.Equals("=")) return result;
-                    if (oExpr.oper == gudusoft.gsqlparser.TLzOpType.tloComparison)
+                    if ((pExpr.oper == gudusoft.gsqlparser.TLzOpType.tloComparison) && !pExpr.opname.AsText.Equals("=")) return result;
+                    if (pExpr.oper == gudusoft.gsqlparser.TLzOpType.tloComparison)
                     {
-                        oExpr.AsText = fc.ArgAsTextByIndex(0) + ">= to_date(" + LcRExpr.AsText + "," + fc.ArgAsTextByIndex(1) + ") and " + fc.ArgAsTextByIndex(0) + "< last_day(to_date(" + LcRExpr.AsText + "," + fc.ArgAsTextByIndex(1) + "))+1";
+                        pExpr.AsText = fc.ArgAsTextByIndex(0) + ">= to_date(" + LcRExpr.AsText + "," + fc.ArgAsTextByIndex(1) + ") and " + fc.ArgAsTextByIndex(0) + "< last_day(to_date(" + LcRExpr.AsText + "," + fc.ArgAsTextByIndex(1) + "))+1";
                     }
-                    else if (oExpr.oper == gudusoft.gsqlparser.TLzOpType.tloBetween)
+                    else if (pExpr.oper == gudusoft.gsqlparser.TLzOpType.tloBetween)
                     {
-                        oExpr.AsText = fc.ArgAsTextByIndex(0) + ">= to_date(" + LcRExpr.lexpr.AsText + "," + fc.ArgAsTextByIndex(1) + ") and " + fc.ArgAsTextByIndex(0) + "< last_day(to_date(" + LcRExpr.rexpr.AsText + "," + fc.ArgAsTextByIndex(1) + "))+1";
+                        pExpr.AsText = fc.ArgAsTextByIndex(0) + ">= to_date(" + LcRExpr.lexpr.AsText + "," + fc.ArgAsTextByIndex(1) + ") and " + fc.ArgAsTextByIndex(0) + "< last_day(to_date(" + LcRExpr.rexpr.AsText + "," + fc.ArgAsTextByIndex(1) + "))+1";
                     }
                     // The expression edit is stored as raw SQL so the serialized statement
                     // reflects it.
@@ -2143,22 +2142,22 @@ namespace SqlRewrite
                 }
                 else
                 {
-                    if (oExpr.oper == gudusoft.gsqlparser.TLzOpType.tloComparison)
+                    if (pExpr.oper == gudusoft.gsqlparser.TLzOpType.tloComparison)
                     {
-                        if (oExpr.opname.AsText.Equals("="))
+                        if (pExpr.opname.AsText.Equals("="))
                         {
                             // Equality on a TO_CHAR of another format becomes a one-day range [d,
                             // d+1). Other comparison operators compare against to_date directly.
-                            oExpr.AsText = fc.ArgAsTextByIndex(0) + ">= to_date(" + LcRExpr.AsText + "," + fc.ArgAsTextByIndex(1) + ") and " + fc.ArgAsTextByIndex(0) + "< to_date(" + LcRExpr.AsText + "," + fc.ArgAsTextByIndex(1) + ")+1";
+                            pExpr.AsText = fc.ArgAsTextByIndex(0) + ">= to_date(" + LcRExpr.AsText + "," + fc.ArgAsTextByIndex(1) + ") and " + fc.ArgAsTextByIndex(0) + "< to_date(" + LcRExpr.AsText + "," + fc.ArgAsTextByIndex(1) + ")+1";
                         }
                         else
                         {
-                            oExpr.AsText = fc.ArgAsTextByIndex(0) + oExpr.opname.AsText + " to_date(" + LcRExpr.AsText + "," + fc.ArgAsTextByIndex(1) + ")";
+                            pExpr.AsText = fc.ArgAsTextByIndex(0) + pExpr.opname.AsText + " to_date(" + LcRExpr.AsText + "," + fc.ArgAsTextByIndex(1) + ")";
                         }
                     }
-                    else if (oExpr.oper == gudusoft.gsqlparser.TLzOpType.tloBetween)
+                    else if (pExpr.oper == gudusoft.gsqlparser.TLzOpType.tloBetween)
                     {
-                        oExpr.AsText = fc.ArgAsTextByIndex(0) + ">= to_date(" + LcRExpr.lexpr.AsText + "," + fc.ArgAsTextByIndex(1) + ") and " + fc.ArgAsTextByIndex(0) + "< to_date(" + LcRExpr.rexpr.AsText + "," + fc.ArgAsTextByIndex(1) + ")";
+                        pExpr.AsText = fc.ArgAsTextByIndex(0) + ">= to_date(" + LcRExpr.lexpr.AsText + "," + fc.ArgAsTextByIndex(1) + ") and " + fc.ArgAsTextByIndex(0) + "< to_date(" + LcRExpr.rexpr.AsText + "," + fc.ArgAsTextByIndex(1) + ")";
                     }
                     pSelect.RawSqlText = pSelect.AsText;
                     result = true;
@@ -2167,11 +2166,11 @@ namespace SqlRewrite
 
             else if ("to_date".Equals(fc.FunctionName, StringComparison.OrdinalIgnoreCase))
             {
-                if (oExpr.oper == gudusoft.gsqlparser.TLzOpType.tloComparison)
+                if (pExpr.oper == gudusoft.gsqlparser.TLzOpType.tloComparison)
                 {
                     // The function is moved to the other operand: to_date(col,f) op v becomes col
                     // op to_char(v,f).
-                    oExpr.AsText = fc.ArgAsTextByIndex(0) + oExpr.opname.AsText + " to_char(" + LcRExpr.AsText + "," + fc.ArgAsTextByIndex(1) + ")";
+                    pExpr.AsText = fc.ArgAsTextByIndex(0) + pExpr.opname.AsText + " to_char(" + LcRExpr.AsText + "," + fc.ArgAsTextByIndex(1) + ")";
                     pSelect.RawSqlText = pSelect.AsText;
                     result = true;
                 }
@@ -2181,9 +2180,9 @@ namespace SqlRewrite
                 // SUBSTR(col,1,n) = v becomes col LIKE v || '%', which holds only for an equality,
                 // and for a literal v only when it has n characters.
                 string value = LcRExpr.AsText.Trim().Replace("''", "'");
-                if ((oExpr.oper == gudusoft.gsqlparser.TLzOpType.tloComparison) && oExpr.opname.AsText.Equals("=") && (!value.StartsWith("'") || (value.Length - 2).ToString().Equals(fc.ArgAsTextByIndex(2))))
+                if ((pExpr.oper == gudusoft.gsqlparser.TLzOpType.tloComparison) && pExpr.opname.AsText.Equals("=") && (!value.StartsWith("'") || (value.Length - 2).ToString().Equals(fc.ArgAsTextByIndex(2))))
                 {
-                    oExpr.AsText = fc.ArgAsTextByIndex(0) + " like " + LcRExpr.AsText + " || '%'";
+                    pExpr.AsText = fc.ArgAsTextByIndex(0) + " like " + LcRExpr.AsText + " || '%'";
                     pSelect.RawSqlText = pSelect.AsText;
                     result = true;
                 }
@@ -2396,10 +2395,9 @@ namespace SqlRewrite
                 pSelect.SortClauseText = " ";
             }
 
-            gudusoft.gsqlparser.TLzCustomExpression oExpr = pExpr;
             gudusoft.gsqlparser.TLzCustomExpression LcLExpr, LcRExpr, LcNvlExpr;
-            LcLExpr = oExpr.lexpr as gudusoft.gsqlparser.TLzCustomExpression;
-            LcRExpr = oExpr.rexpr as gudusoft.gsqlparser.TLzCustomExpression;
+            LcLExpr = pExpr.lexpr as gudusoft.gsqlparser.TLzCustomExpression;
+            LcRExpr = pExpr.rexpr as gudusoft.gsqlparser.TLzCustomExpression;
             // DummyTag 3 marks the NVL call found by findNvlVisitor, which tells which operand
             // holds it.
             if ((LcLExpr.oper == gudusoft.gsqlparser.TLzOpType.tloFunc) && (LcLExpr.DummyTag == 3))
@@ -2435,13 +2433,13 @@ namespace SqlRewrite
             else
             {
                 LcNvlExpr.AsText = fc.ArgAsTextByIndex(0);
-                notNullSql = oExpr.AsText;
+                notNullSql = pExpr.AsText;
                 LcNvlExpr.AsText = fc.ArgAsTextByIndex(1);
-                nullSql = oExpr.AsText;
+                nullSql = pExpr.AsText;
 
-                oExpr.AsText = notNullSql + " and " + fc.ArgAsTextByIndex(0) + " is not null";
+                pExpr.AsText = notNullSql + " and " + fc.ArgAsTextByIndex(0) + " is not null";
                 sqls.Add(pSelect.AsText);
-                oExpr.AsText = nullSql + " and " + fc.ArgAsTextByIndex(0) + " is null";
+                pExpr.AsText = nullSql + " and " + fc.ArgAsTextByIndex(0) + " is null";
                 sqls.Add(pSelect.AsText);
 
                 notNullSql = "";
@@ -2555,11 +2553,10 @@ namespace SqlRewrite
                 pSelect.SortClauseText = " ";
             }
 
-            gudusoft.gsqlparser.TLzCustomExpression oExpr = pExpr;
             for (int i = 0; i < NodesToBeRewrited2.Count; i++)
             {
-                oExpr.IsParseAfterSetValue = false;
-                oExpr.AsText = NodesToBeRewrited2[i].AsText;
+                pExpr.IsParseAfterSetValue = false;
+                pExpr.AsText = NodesToBeRewrited2[i].AsText;
                 sqls.Add(pSelect.AsText);
             }
 
@@ -2591,7 +2588,7 @@ namespace SqlRewrite
             }
 
             gudusoft.gsqlparser.TLz_List valueList = new gudusoft.gsqlparser.TLz_List(null);
-            CommaExprToList(((gudusoft.gsqlparser.TLzCustomExpression)(gudusoft.gsqlparser.TLz_Node)pExpr.rexpr).lexpr as gudusoft.gsqlparser.TLzCustomExpression, valueList);
+            CommaExprToList(((gudusoft.gsqlparser.TLzCustomExpression)pExpr.rexpr).lexpr as gudusoft.gsqlparser.TLzCustomExpression, valueList);
             exprText = pExpr.lexpr.AsText;
             for (int i = 0; i < valueList.Count(); i++)
             {
@@ -2621,10 +2618,10 @@ namespace SqlRewrite
                 gudusoft.gsqlparser.TLzCustomExpression pExpr = pnode as gudusoft.gsqlparser.TLzCustomExpression;
                 if (pExpr.oper == gudusoft.gsqlparser.TLzOpType.tloIn)
                 {
-                    if (((gudusoft.gsqlparser.TLzCustomExpression)(gudusoft.gsqlparser.TLz_Node)pExpr.rexpr).oper == gudusoft.gsqlparser.TLzOpType.tloParen)
+                    if (((gudusoft.gsqlparser.TLzCustomExpression)pExpr.rexpr).oper == gudusoft.gsqlparser.TLzOpType.tloParen)
                     {
                         gudusoft.gsqlparser.TLz_List valueList = new gudusoft.gsqlparser.TLz_List(null);
-                        gudusoft.gsqlparser.TLzCustomExpression listExpr = ((gudusoft.gsqlparser.TLzCustomExpression)(gudusoft.gsqlparser.TLz_Node)pExpr.rexpr).lexpr as gudusoft.gsqlparser.TLzCustomExpression;
+                        gudusoft.gsqlparser.TLzCustomExpression listExpr = ((gudusoft.gsqlparser.TLzCustomExpression)pExpr.rexpr).lexpr as gudusoft.gsqlparser.TLzCustomExpression;
                         if (listExpr.oper == gudusoft.gsqlparser.TLzOpType.tloCommaList)
                         {
                             CommaExprToList(listExpr, valueList);
@@ -2690,7 +2687,7 @@ namespace SqlRewrite
                 }
                 else if (pExpr.oper == gudusoft.gsqlparser.TLzOpType.tloParen)
                 {
-                    if (((gudusoft.gsqlparser.TLzCustomExpression)(gudusoft.gsqlparser.TLz_Node)pExpr.lexpr).oper == gudusoft.gsqlparser.TLzOpType.tloOr)
+                    if (((gudusoft.gsqlparser.TLzCustomExpression)pExpr.lexpr).oper == gudusoft.gsqlparser.TLzOpType.tloOr)
                     {
                         NodesToBeRewrited.Add(pExpr);
                         pExpr.IsVisitSubTree = false;
@@ -2769,7 +2766,7 @@ namespace SqlRewrite
         /// </summary>
         private bool doRewriteSqlByRule3_new(gudusoft.gsqlparser.TSelectSqlStatement pSelect, TLzInlineViewOuterJoin pInlineViewOuterJoin)
         {
-            gudusoft.gsqlparser.TSelectSqlStatement LcStmt, LcSubQuery, LcSelect;
+            gudusoft.gsqlparser.TSelectSqlStatement LcStmt, LcSubQuery;
             string sortClause;
             gudusoft.gsqlparser.TLzTable LcInlineView, LcTable;
             gudusoft.gsqlparser.TLzField LcField;
@@ -2781,20 +2778,19 @@ namespace SqlRewrite
             string fromList = "";
             string whereText = "";
 
-            LcSelect = pSelect;
             LcInlineView = pInlineViewOuterJoin.InlineView;
             gAliasOfInlineView = LcInlineView.AliasClause.aliastext;
             NodesToBeRewrited3.Clear();
             // The (+) markers are removed first so originalSql is the inner-join branch. They are
             // restored right after.
-            LcSelect.WhereClause.PreOrderTraverse(modifyOuterJoinExpr1Visitor);
+            pSelect.WhereClause.PreOrderTraverse(modifyOuterJoinExpr1Visitor);
 
-            if (LcSelect.SortClause != null)
+            if (pSelect.SortClause != null)
             {
-                sortClause = LcSelect.SortClauseText;
-                LcSelect.SortClauseText = " ";
+                sortClause = pSelect.SortClauseText;
+                pSelect.SortClauseText = " ";
             }
-            originalSql = LcSelect.AsText;
+            originalSql = pSelect.AsText;
 
             for (int i = 0; i < NodesToBeRewrited3.Count; i++)
             {
@@ -2803,10 +2799,10 @@ namespace SqlRewrite
                 outerJoinExpr.opname.AsText = outerJoinExpr.opname.PrevSourceCode;
             }
 
-            for (int i = 0; i < LcSelect.Fields.Count(); i++)
+            for (int i = 0; i < pSelect.Fields.Count(); i++)
             {
                 fieldText = "";
-                LcField = LcSelect.Fields.get_Fields(i);
+                LcField = pSelect.Fields.get_Fields(i);
                 if (LcField.FieldType == gudusoft.gsqlparser.TLzFieldType.tlfAttr)
                 {
                     if (LcField.FieldAttr.ObjectNameToken != null)
@@ -2822,18 +2818,18 @@ namespace SqlRewrite
                 }
                 if (fieldText.Length == 0) fieldText = LcField.AsText;
                 fieldList += fieldText;
-                if (i != LcSelect.Fields.Count() - 1) fieldList += ",";
+                if (i != pSelect.Fields.Count() - 1) fieldList += ",";
             }
             newSql = "select " + fieldList;
 
-            for (int i = 0; i < LcSelect.JoinTables.Count(); i++)
+            for (int i = 0; i < pSelect.JoinTables.Count(); i++)
             {
                 string joinText = "";
-                if (LcSelect.JoinTables.get_Items(i).JoinTable != null)
+                if (pSelect.JoinTables.get_Items(i).JoinTable != null)
                 {
                     // The inline view is dropped from the FROM list of the NOT EXISTS branch.
-                    if (LcSelect.JoinTables.get_Items(i).JoinTable == LcInlineView) continue;
-                    joinText = LcSelect.JoinTables.get_Items(i).AsText;
+                    if (pSelect.JoinTables.get_Items(i).JoinTable == LcInlineView) continue;
+                    joinText = pSelect.JoinTables.get_Items(i).AsText;
                 }
                 if (fromList.Length > 0) fromList += ",";
                 fromList += joinText;
@@ -2843,8 +2839,8 @@ namespace SqlRewrite
             NodesToBeRewrited3.Clear();
             // The view's join predicates are removed from the outer WHERE; they move into the NOT
             // EXISTS subquery.
-            LcSelect.WhereClause.PreOrderTraverse(modifyOuterJoinExpr2Visitor);
-            whereText = LcSelect.WhereClause.AsText;
+            pSelect.WhereClause.PreOrderTraverse(modifyOuterJoinExpr2Visitor);
+            whereText = pSelect.WhereClause.AsText;
             for (int i = 0; i < NodesToBeRewrited3.Count; i++)
             {
                 ((gudusoft.gsqlparser.TLzCustomExpression)NodesToBeRewrited3[i]).IsParseAfterSetValue = false;
@@ -2857,10 +2853,10 @@ namespace SqlRewrite
             aliasList.Clear();
             for (int i = 0; i < pInlineViewOuterJoin.OuterJoinExprs.Count; i++)
             {
-                if (((gudusoft.gsqlparser.TLzCustomExpression)(gudusoft.gsqlparser.TLz_Node)pInlineViewOuterJoin.OuterJoinExprs[i].lexpr).oper == gudusoft.gsqlparser.TLzOpType.tloOuterJoin)
-                    ((gudusoft.gsqlparser.TLzCustomExpression)(gudusoft.gsqlparser.TLz_Node)pInlineViewOuterJoin.OuterJoinExprs[i].rexpr).PreOrderTraverse(FindAliasVisitor);
+                if (((gudusoft.gsqlparser.TLzCustomExpression)pInlineViewOuterJoin.OuterJoinExprs[i].lexpr).oper == gudusoft.gsqlparser.TLzOpType.tloOuterJoin)
+                    ((gudusoft.gsqlparser.TLzCustomExpression)pInlineViewOuterJoin.OuterJoinExprs[i].rexpr).PreOrderTraverse(FindAliasVisitor);
                 else
-                    ((gudusoft.gsqlparser.TLzCustomExpression)(gudusoft.gsqlparser.TLz_Node)pInlineViewOuterJoin.OuterJoinExprs[i].lexpr).PreOrderTraverse(FindAliasVisitor);
+                    ((gudusoft.gsqlparser.TLzCustomExpression)pInlineViewOuterJoin.OuterJoinExprs[i].lexpr).PreOrderTraverse(FindAliasVisitor);
             }
 
             LcSubQuery = pInlineViewOuterJoin.InlineView.SubQuery as gudusoft.gsqlparser.TSelectSqlStatement;
@@ -2874,7 +2870,7 @@ namespace SqlRewrite
                     LcTable = GetTableInListByNameOrAlias(aliasList[r], LcStmt.Tables);
                     if (LcTable != null)
                     {
-                        renameTableAliasByTable(LcStmt, LcTable, GenerateUniqueAlias(AliasPrefix, LcSelect), false);
+                        renameTableAliasByTable(LcStmt, LcTable, GenerateUniqueAlias(AliasPrefix, pSelect), false);
                     }
                 }
                 // EXISTS-style subqueries need no real columns; GROUP BY is blanked along with
@@ -3356,7 +3352,7 @@ namespace SqlRewrite
             if ((pExpr.oper != gudusoft.gsqlparser.TLzOpType.tloIn) && (pExpr.oper != gudusoft.gsqlparser.TLzOpType.tloNotIn) && (pExpr.oper != gudusoft.gsqlparser.TLzOpType.tloComparison)) return result;
 
             gudusoft.gsqlparser.TLzCustomExpression lexpr = pExpr.lexpr as gudusoft.gsqlparser.TLzCustomExpression;
-            gudusoft.gsqlparser.TSelectSqlStatement LcSubQuery = ((gudusoft.gsqlparser.TLzCustomExpression)(gudusoft.gsqlparser.TLz_Node)pExpr.rexpr).lexpr as gudusoft.gsqlparser.TSelectSqlStatement;
+            gudusoft.gsqlparser.TSelectSqlStatement LcSubQuery = ((gudusoft.gsqlparser.TLzCustomExpression)pExpr.rexpr).lexpr as gudusoft.gsqlparser.TSelectSqlStatement;
             string condition = "";
             string subCondition;
 
@@ -3490,11 +3486,10 @@ namespace SqlRewrite
                 leftText = ppExpr.AsText;
             }
 
-            gudusoft.gsqlparser.TLzField LcField = ppField;
             string fieldPrefix = "";
-            if (LcField.FieldType == gudusoft.gsqlparser.TLzFieldType.tlfAttr)
+            if (ppField.FieldType == gudusoft.gsqlparser.TLzFieldType.tlfAttr)
             {
-                gudusoft.gsqlparser.TLz_Attr fieldAttr = LcField.FieldAttr;
+                gudusoft.gsqlparser.TLz_Attr fieldAttr = ppField.FieldAttr;
                 if (fieldAttr.ObjectNameToken == null)
                 {
                     LcTable = TableListIncludeThisColumn("", fieldAttr.ColumnNameToken.AsText, lcSubQuery.Tables);
@@ -3518,11 +3513,11 @@ namespace SqlRewrite
             string rightText = "";
             if (fieldPrefix.Length > 0)
             {
-                rightText = fieldPrefix + "." + LcField.AsText;
+                rightText = fieldPrefix + "." + ppField.AsText;
             }
             else
             {
-                rightText = LcField.AsText;
+                rightText = ppField.AsText;
             }
             pConditionStr = leftText + " = " + rightText;
             result = true;
@@ -3723,7 +3718,7 @@ namespace SqlRewrite
                     case gudusoft.gsqlparser.TLzOpType.tloComparison:
                     case gudusoft.gsqlparser.TLzOpType.tloIn:
                     case gudusoft.gsqlparser.TLzOpType.tloNotIn:
-                        if (((gudusoft.gsqlparser.TLzCustomExpression)(gudusoft.gsqlparser.TLz_Node)pExpr.rexpr).oper == gudusoft.gsqlparser.TLzOpType.tloSubquery
+                        if (((gudusoft.gsqlparser.TLzCustomExpression)pExpr.rexpr).oper == gudusoft.gsqlparser.TLzOpType.tloSubquery
                             && ((pExpr.oper != gudusoft.gsqlparser.TLzOpType.tloComparison) || pExpr.opname.AsText.Equals("=")))
                         {
                             bool ViewOK = false;
@@ -3733,8 +3728,8 @@ namespace SqlRewrite
 
                                 if (nParentExpr.oper == gudusoft.gsqlparser.TLzOpType.tloOr)
                                 {
-                                    gudusoft.gsqlparser.TLzCustomExpression lexpr = (gudusoft.gsqlparser.TLzCustomExpression)(gudusoft.gsqlparser.TLz_Node)nParentExpr.lexpr;
-                                    gudusoft.gsqlparser.TLzCustomExpression rexpr = (gudusoft.gsqlparser.TLzCustomExpression)(gudusoft.gsqlparser.TLz_Node)nParentExpr.rexpr;
+                                    gudusoft.gsqlparser.TLzCustomExpression lexpr = (gudusoft.gsqlparser.TLzCustomExpression)nParentExpr.lexpr;
+                                    gudusoft.gsqlparser.TLzCustomExpression rexpr = (gudusoft.gsqlparser.TLzCustomExpression)nParentExpr.rexpr;
                                     if ((lexpr.oper == gudusoft.gsqlparser.TLzOpType.tloIsNull) || (lexpr.oper == gudusoft.gsqlparser.TLzOpType.tloIsNotNull) || (rexpr.oper == gudusoft.gsqlparser.TLzOpType.tloIsNull) || (rexpr.oper == gudusoft.gsqlparser.TLzOpType.tloIsNotNull))
                                     {
                                         ViewOK = true;
@@ -3743,7 +3738,7 @@ namespace SqlRewrite
                             }
                             if (!ViewOK)
                             {
-                                gudusoft.gsqlparser.TSelectSqlStatement testr = ((gudusoft.gsqlparser.TLzCustomExpression)(gudusoft.gsqlparser.TLz_Node)pExpr.rexpr).lexpr as gudusoft.gsqlparser.TSelectSqlStatement;
+                                gudusoft.gsqlparser.TSelectSqlStatement testr = ((gudusoft.gsqlparser.TLzCustomExpression)pExpr.rexpr).lexpr as gudusoft.gsqlparser.TSelectSqlStatement;
                                 if ((testr.SelectSetType == gudusoft.gsqlparser.TSelectSetType.stExcept) || (testr.SelectSetType == gudusoft.gsqlparser.TSelectSetType.stExceptAll) || (testr.SelectSetType == gudusoft.gsqlparser.TSelectSetType.stIntersect) || (testr.SelectSetType == gudusoft.gsqlparser.TSelectSetType.stMinus) || (testr.SelectSetType == gudusoft.gsqlparser.TSelectSetType.stUnion))
                                 {
                                     ViewOK = true;

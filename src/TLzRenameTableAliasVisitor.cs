@@ -303,9 +303,7 @@ namespace SqlRewrite
                 {
                     if (PExpr.args.get_Items(i) is TLzCustomExpression)
                     {
-                        TLzCustomExpression objTLzCustomExpression;
-                        objTLzCustomExpression = PExpr.args.get_Items(i) as TLzCustomExpression;
-                        if (InCustomExpression(objTLzCustomExpression) == TIBoolean.tbFalse)
+                        if (InCustomExpression(PExpr.args.get_Items(i) as TLzCustomExpression) == TIBoolean.tbFalse)
                         {
                             return TIBoolean.tbFalse;
                         }
