@@ -269,7 +269,7 @@ namespace SqlRewrite
         /// <summary>
         /// Rule 3 targets Oracle (+) outer joins to multi-table inline views. It emits
         /// NO_MERGE/USE_HASH and PUSH_PRED hint variants, then a UNION ALL split through
-        /// doRewriteSqlByRule3_new.
+        /// doRewriteSqlByRule3.
         /// </summary>
         public void rewriteSqlByRule3(string sql, gudusoft.gsqlparser.TDbVendor vendor)
         {
@@ -387,7 +387,7 @@ namespace SqlRewrite
                         // This uses the same revisit scheme as rule 1, keyed on the inline-view
                         // list instead of the candidate nodes.
                         if (j == InlineViewOuterJoins.Count - 1) { loop = 0; } else { loop++; iInnerResult--; }
-                        if (doRewriteSqlByRule3_new(LcSelect, InlineViewOuterJoins[j]))
+                        if (doRewriteSqlByRule3(LcSelect, InlineViewOuterJoins[j]))
                         {
                             results.Add(format(LcSql.AsText, LcSql.DBVendor));
                         }
@@ -702,7 +702,7 @@ namespace SqlRewrite
                     if (LcExpr != null)
                     {
                         NodesToBeRewrited.Clear();
-                        LcExpr.PreOrderTraverse(findVisitor7);
+                        LcExpr.PreOrderTraverse(findFuncOnColumnVisitor);
 
                         if (NodesToBeRewrited.Count == 0) break;
 
@@ -947,7 +947,7 @@ namespace SqlRewrite
                                     gudusoft.gsqlparser.TLzCustomExpression whereClause = LcParentSql.WhereClause;
                                     NodesToBeRewrited2.Clear();
                                     if (whereClause != null)
-                                        whereClause.PreOrderTraverse(findVisitor10);
+                                        whereClause.PreOrderTraverse(findJoinedColumnExprVisitor);
 
                                     // modifiedNumber first counts edits, then is reused as the
                                     // loop index that restores them.
@@ -1180,11 +1180,11 @@ namespace SqlRewrite
                             }
                         }
                         // An OR is bracketed, so the added comparison holds for each of its operands.
-                        string WhereCondition = "select 1 from " + LcSelect.FromClauseText + " where " + ((whereClause.oper == gudusoft.gsqlparser.TLzOpType.tloOr) ? "(" + LcSelect.WhereClauseText + ")" : LcSelect.WhereClauseText) + " and " + LcExpr.lexpr.AsText + LcRightOper + (fc.ArgAsTextByIndex(0).Contains(".") ? "" : LcSelect.Tables.get_Tables(0).DisplayName + ".") + fc.ArgAsTextByIndex(0);
+                        string notExistsSubQuery = "select 1 from " + LcSelect.FromClauseText + " where " + ((whereClause.oper == gudusoft.gsqlparser.TLzOpType.tloOr) ? "(" + LcSelect.WhereClauseText + ")" : LcSelect.WhereClauseText) + " and " + LcExpr.lexpr.AsText + LcRightOper + (fc.ArgAsTextByIndex(0).Contains(".") ? "" : LcSelect.Tables.get_Tables(0).DisplayName + ".") + fc.ArgAsTextByIndex(0);
                         // IsParseAfterSetValue is false so the replacement text is kept verbatim
                         // rather than re-parsed into the tree.
                         LcExpr.IsParseAfterSetValue = false;
-                        LcExpr.AsText = "not exists (" + WhereCondition + ")";
+                        LcExpr.AsText = "not exists (" + notExistsSubQuery + ")";
 
                         results.Add(format(LcStmt.AsText, LcStmt.DBVendor));
 
@@ -1195,18 +1195,18 @@ namespace SqlRewrite
                             fieldAlias = fc.FunctionName + "_" + fc.ArgAsTextByIndex(0).Substring(fc.ArgAsTextByIndex(0).LastIndexOf('.') + 1);
                         }
 
-                        string NewW = "select ";
-                        string OldW = "";
+                        string viewSql = "select ";
+                        string joinColumns = "";
                         for (int k = 0; k < NodesToBeRewrited3.Count; ++k)
                         {
                             gudusoft.gsqlparser.TLz_Attr aAttr = (gudusoft.gsqlparser.TLz_Attr)NodesToBeRewrited3[k];
 
-                            NewW += aAttr.AsText;
-                            OldW += aAttr.AsText; 
+                            viewSql += aAttr.AsText;
+                            joinColumns += aAttr.AsText; 
                             if (k != NodesToBeRewrited3.Count - 1)
                             {
-                                NewW += ",";
-                                OldW += ",";
+                                viewSql += ",";
+                                joinColumns += ",";
                             }
                             // Subquery-side columns of the join predicates get the new alias
                             // prefix, so the moved predicates reference the inline view.
@@ -1216,39 +1216,39 @@ namespace SqlRewrite
                             }
                         }
 
-                        // NewW becomes `select <join cols>, <agg> <alias> from ... where ... group
+                        // viewSql becomes `select <join cols>, <agg> <alias> from ... where ... group
                         // by <join cols>`.
-                        NewW = NewW + "," + LcField.AsText;
-                        if (LcField.aliasclause == null) NewW = NewW + " " + fieldAlias;
-                        NewW = NewW + " from " + LcSelect.FromClauseText;
+                        viewSql = viewSql + "," + LcField.AsText;
+                        if (LcField.aliasclause == null) viewSql = viewSql + " " + fieldAlias;
+                        viewSql = viewSql + " from " + LcSelect.FromClauseText;
 
-                        string pTa = "";
+                        string joinConditions = "";
                         for (int k = 0; k < NodesToBeRewrited2.Count; k++)
                         {
                             gudusoft.gsqlparser.TLzCustomExpression aExpr = NodesToBeRewrited2[k] as gudusoft.gsqlparser.TLzCustomExpression;
-                            pTa += aExpr.AsText;
+                            joinConditions += aExpr.AsText;
                             if (k != NodesToBeRewrited2.Count - 1)
-                                pTa += " and ";
+                                joinConditions += " and ";
 
                             aExpr.IsParseAfterSetValue = false;
                             // Join predicates are blanked inside the subquery and re-added to the
-                            // parent WHERE through pTa.
+                            // parent WHERE through joinConditions.
                             aExpr.AsText = " ";
                         }
 
                         if ((LcSelect.WhereClauseText.Trim().Length > 0))
-                            NewW = NewW + " where " + LcSelect.WhereClauseText;
+                            viewSql = viewSql + " where " + LcSelect.WhereClauseText;
 
-                        NewW = NewW + " group by " + OldW;
+                        viewSql = viewSql + " group by " + joinColumns;
 
-                        (gParentSql as gudusoft.gsqlparser.TSelectSqlStatement).FromClauseText = (gParentSql as gudusoft.gsqlparser.TSelectSqlStatement).FromClauseText + ",(" + NewW + ") " + gNewTableAlias;
+                        (gParentSql as gudusoft.gsqlparser.TSelectSqlStatement).FromClauseText = (gParentSql as gudusoft.gsqlparser.TSelectSqlStatement).FromClauseText + ",(" + viewSql + ") " + gNewTableAlias;
                         if (LcField.aliasclause == null)
                             LcExpr.rexpr.AsText = gNewTableAlias + "." + fieldAlias;
                         else
                             LcExpr.rexpr.AsText = gNewTableAlias + "." + LcField.aliasclause.aliastext;
 
                         LcExpr.AsText = "";
-                        gParentSql.WhereClauseText = gParentSql.WhereClauseText + " and " + pTa;
+                        gParentSql.WhereClauseText = gParentSql.WhereClauseText + " and " + joinConditions;
 
                         results.Add(format(LcStmt.AsText, LcStmt.DBVendor));
 
@@ -1509,27 +1509,27 @@ namespace SqlRewrite
             }
 
             List<string> referLeadingTables = new List<string>(leadingTables.Trim().Split(','));
-            List<string> hintNamess = new List<string>(hintNames.Trim().Split(','));
-            List<string> indexNamess = new List<string>(indexNames.Trim().Split(','));
+            List<string> hintNameList = new List<string>(hintNames.Trim().Split(','));
+            List<string> indexNameList = new List<string>(indexNames.Trim().Split(','));
             removeEmptyString(referLeadingTables);
-            removeEmptyString(hintNamess);
-            removeEmptyString(indexNamess);
+            removeEmptyString(hintNameList);
+            removeEmptyString(indexNameList);
 
             int result = 0;
             for (int i = 0; i < referLeadingTables.Count; i++)
             {
                 TLzTableHint tableHint = new TLzTableHint();
                 tableHint.tableName = referLeadingTables[i].Trim();
-                if (hintNamess.Count == referLeadingTables.Count)
+                if (hintNameList.Count == referLeadingTables.Count)
                 {
-                    tableHint.hintName = hintNamess[i].Trim();
+                    tableHint.hintName = hintNameList[i].Trim();
                     result = referLeadingTables.Count;
                 }
                 else tableHint.hintName = "";
 
-                if (indexNamess.Count == referLeadingTables.Count)
+                if (indexNameList.Count == referLeadingTables.Count)
                 {
-                    tableHint.indexName = indexNamess[i].Trim();
+                    tableHint.indexName = indexNameList[i].Trim();
                     result = referLeadingTables.Count;
                 }
                 else tableHint.indexName = "";
@@ -1554,7 +1554,7 @@ namespace SqlRewrite
         /// Collects join predicates (comparison, IN, NOT IN) of gCurrentSql. It descends through
         /// AND, OR and parentheses but not into subqueries.
         /// </summary>
-        private bool findVisitor10(gudusoft.gsqlparser.TLz_Node pnode, bool pIsLeafNode)
+        private bool findJoinedColumnExprVisitor(gudusoft.gsqlparser.TLz_Node pnode, bool pIsLeafNode)
         {
             bool breturn = true;
 
@@ -1836,9 +1836,9 @@ namespace SqlRewrite
             }
             else
             {
-                // With an empty alias sketch_f_get_alias returns true, so every unqualified column
+                // With an empty alias IsColumnOfTable returns true, so every unqualified column
                 // is treated as belonging to the leading table.
-                if (sketch_f_get_alias("", "", leadingTable, lcAttr.ColumnNameToken.AsText))
+                if (IsColumnOfTable("", "", leadingTable, lcAttr.ColumnNameToken.AsText))
                 {
                     NodesToBeRewrited3.Add(lcAttr);
                     lcAttr.OrigText = lcAttr.AsText;
@@ -1915,7 +1915,7 @@ namespace SqlRewrite
             }
             else
             {
-                if (sketch_f_get_alias("", "", leadingTable, lcAttr.ColumnNameToken.AsText))
+                if (IsColumnOfTable("", "", leadingTable, lcAttr.ColumnNameToken.AsText))
                 {
                     NodesToBeRewrited3.Add(lcExpr);
                     lcExpr.OrigText = lcExpr.AsText;
@@ -1945,7 +1945,7 @@ namespace SqlRewrite
         /// Placeholder column-ownership check: an empty alias matches any table; otherwise the
         /// alias must equal the table name, ignoring case.
         /// </summary>
-        public static bool sketch_f_get_alias(string p_alias, string p_owner, string p_table_name, string p_column_name)
+        public static bool IsColumnOfTable(string p_alias, string p_owner, string p_table_name, string p_column_name)
         {
             if (p_alias.Length == 0)
             {
@@ -2266,8 +2266,8 @@ namespace SqlRewrite
                         }
                         if (!isSkipped)
                         {
-                            gudusoft.gsqlparser.TSelectSqlStatement tsrqms = nExpr.rexpr as gudusoft.gsqlparser.TSelectSqlStatement;
-                            if ((tsrqms.SelectSetType == gudusoft.gsqlparser.TSelectSetType.stExcept) || (tsrqms.SelectSetType == gudusoft.gsqlparser.TSelectSetType.stExceptAll) || (tsrqms.SelectSetType == gudusoft.gsqlparser.TSelectSetType.stIntersect) || (tsrqms.SelectSetType == gudusoft.gsqlparser.TSelectSetType.stMinus) || (tsrqms.SelectSetType == gudusoft.gsqlparser.TSelectSetType.stUnion))
+                            gudusoft.gsqlparser.TSelectSqlStatement subQuery = nExpr.rexpr as gudusoft.gsqlparser.TSelectSqlStatement;
+                            if ((subQuery.SelectSetType == gudusoft.gsqlparser.TSelectSetType.stExcept) || (subQuery.SelectSetType == gudusoft.gsqlparser.TSelectSetType.stExceptAll) || (subQuery.SelectSetType == gudusoft.gsqlparser.TSelectSetType.stIntersect) || (subQuery.SelectSetType == gudusoft.gsqlparser.TSelectSetType.stMinus) || (subQuery.SelectSetType == gudusoft.gsqlparser.TSelectSetType.stUnion))
                                 isSkipped = true;
                         }
 
@@ -2293,7 +2293,7 @@ namespace SqlRewrite
         /// Collects the comparison or BETWEEN whose operand is TO_CHAR/TO_DATE(col, fmt) or
         /// SUBSTR(col, 1, n).
         /// </summary>
-        private bool findVisitor7(gudusoft.gsqlparser.TLz_Node pnode, bool pIsLeafNode)
+        private bool findFuncOnColumnVisitor(gudusoft.gsqlparser.TLz_Node pnode, bool pIsLeafNode)
         {
             bool breturn = true;
             if (pnode is gudusoft.gsqlparser.TLzCustomExpression)
@@ -2764,7 +2764,7 @@ namespace SqlRewrite
         /// join, plus the outer rows with NOT EXISTS against the view and NULLs for the view's
         /// columns.
         /// </summary>
-        private bool doRewriteSqlByRule3_new(gudusoft.gsqlparser.TSelectSqlStatement pSelect, TLzInlineViewOuterJoin pInlineViewOuterJoin)
+        private bool doRewriteSqlByRule3(gudusoft.gsqlparser.TSelectSqlStatement pSelect, TLzInlineViewOuterJoin pInlineViewOuterJoin)
         {
             gudusoft.gsqlparser.TSelectSqlStatement LcStmt, LcSubQuery;
             string sortClause;
@@ -3669,7 +3669,7 @@ namespace SqlRewrite
         }
 
         /// <summary>
-        /// An alias match is tried first. Otherwise sketch_f_get_alias decides, which accepts any
+        /// An alias match is tried first. Otherwise IsColumnOfTable decides, which accepts any
         /// table when the prefix is empty.
         /// </summary>
         private gudusoft.gsqlparser.TLzTable TableIncludeThisColumn(string pColumnPrefix, string pColumnText, gudusoft.gsqlparser.TLzTable pTable)
@@ -3683,7 +3683,7 @@ namespace SqlRewrite
                 }
                 if (result == null)
                 {
-                    if (sketch_f_get_alias(pColumnPrefix, pTable.TableOwner, pTable.TableName, pColumnText))
+                    if (IsColumnOfTable(pColumnPrefix, pTable.TableOwner, pTable.TableName, pColumnText))
                     {
                         result = pTable;
                     }
@@ -3691,7 +3691,7 @@ namespace SqlRewrite
             }
             else
             {
-                if (sketch_f_get_alias(pColumnPrefix, pTable.TableOwner, pTable.TableName, pColumnText))
+                if (IsColumnOfTable(pColumnPrefix, pTable.TableOwner, pTable.TableName, pColumnText))
                 {
                     result = pTable;
                 }
@@ -3721,7 +3721,7 @@ namespace SqlRewrite
                         if (((gudusoft.gsqlparser.TLzCustomExpression)pExpr.rexpr).oper == gudusoft.gsqlparser.TLzOpType.tloSubquery
                             && ((pExpr.oper != gudusoft.gsqlparser.TLzOpType.tloComparison) || pExpr.opname.AsText.Equals("=")))
                         {
-                            bool ViewOK = false;
+                            bool isSkipped = false;
                             if (pExpr.parentNode != null)
                             {
                                 gudusoft.gsqlparser.TLzCustomExpression nParentExpr = pExpr.parentNode as gudusoft.gsqlparser.TLzCustomExpression;
@@ -3732,19 +3732,19 @@ namespace SqlRewrite
                                     gudusoft.gsqlparser.TLzCustomExpression rexpr = (gudusoft.gsqlparser.TLzCustomExpression)nParentExpr.rexpr;
                                     if ((lexpr.oper == gudusoft.gsqlparser.TLzOpType.tloIsNull) || (lexpr.oper == gudusoft.gsqlparser.TLzOpType.tloIsNotNull) || (rexpr.oper == gudusoft.gsqlparser.TLzOpType.tloIsNull) || (rexpr.oper == gudusoft.gsqlparser.TLzOpType.tloIsNotNull))
                                     {
-                                        ViewOK = true;
+                                        isSkipped = true;
                                     }
                                 }
                             }
-                            if (!ViewOK)
+                            if (!isSkipped)
                             {
-                                gudusoft.gsqlparser.TSelectSqlStatement testr = ((gudusoft.gsqlparser.TLzCustomExpression)pExpr.rexpr).lexpr as gudusoft.gsqlparser.TSelectSqlStatement;
-                                if ((testr.SelectSetType == gudusoft.gsqlparser.TSelectSetType.stExcept) || (testr.SelectSetType == gudusoft.gsqlparser.TSelectSetType.stExceptAll) || (testr.SelectSetType == gudusoft.gsqlparser.TSelectSetType.stIntersect) || (testr.SelectSetType == gudusoft.gsqlparser.TSelectSetType.stMinus) || (testr.SelectSetType == gudusoft.gsqlparser.TSelectSetType.stUnion))
+                                gudusoft.gsqlparser.TSelectSqlStatement subQuery = ((gudusoft.gsqlparser.TLzCustomExpression)pExpr.rexpr).lexpr as gudusoft.gsqlparser.TSelectSqlStatement;
+                                if ((subQuery.SelectSetType == gudusoft.gsqlparser.TSelectSetType.stExcept) || (subQuery.SelectSetType == gudusoft.gsqlparser.TSelectSetType.stExceptAll) || (subQuery.SelectSetType == gudusoft.gsqlparser.TSelectSetType.stIntersect) || (subQuery.SelectSetType == gudusoft.gsqlparser.TSelectSetType.stMinus) || (subQuery.SelectSetType == gudusoft.gsqlparser.TSelectSetType.stUnion))
                                 {
-                                    ViewOK = true;
+                                    isSkipped = true;
                                 }
                             }
-                            if (!ViewOK)
+                            if (!isSkipped)
                             {
                                 NodesToBeRewrited.Add(pExpr);
                             }
