@@ -183,26 +183,26 @@ namespace SqlRewrite
             return TIBoolean.tbTrue;
         }
 
-        public void InTableFunction(TLzTable PExpr)
+        public void InTableFunction(TLzTable PTable)
         {
 
-            switch (PExpr.TableType)
+            switch (PTable.TableType)
             {
                 case TLzTableType.tltObject:
-                    InTable(PExpr);
+                    InTable(PTable);
                     break;
                 case TLzTableType.tltJoin:
-                    InJoinedTable(PExpr);
+                    InJoinedTable(PTable);
                     break;
                 case TLzTableType.tltSubQuery:
-                    InSubquery(PExpr.SubQuery, PExpr, SubQueryLocation.FromClause);
+                    InSubquery(PTable.SubQuery, PTable, SubQueryLocation.FromClause);
                     break;
                 default: break;
             }
 
         }
 
-        public TIBoolean InView(TLzTable PExpr, TLzNodeSelectInfo pLzNodeSelectInfo)
+        public TIBoolean InView(TLzTable PTable, TLzNodeSelectInfo pLzNodeSelectInfo)
         {
             return TIBoolean.tbTrue;
         }
@@ -211,7 +211,7 @@ namespace SqlRewrite
         /// A table holds no column reference; its own alias is renamed by the caller after the
         /// visit.
         /// </summary>
-        public TIBoolean InTable(TLzTable PExpr)
+        public TIBoolean InTable(TLzTable PTable)
         {
             return TIBoolean.tbTrue;
         }
@@ -369,13 +369,13 @@ namespace SqlRewrite
         {
             if (Sender is TSelectSqlStatement)
             {
-                TLzRenameTableAliasVisitor TLzAST = new TLzRenameTableAliasVisitor((TSelectSqlStatement)Sender);
-                TLzAST.TopSql = this.TopSql;
-                TLzAST.TableName = this.TableName;
-                TLzAST.OldAlias = this.OldAlias;
-                TLzAST.NewAlias = this.NewAlias;
-                TLzAST.IsPrefixAliasIfNotAlready = this.IsPrefixAliasIfNotAlready;
-                TLzAST.go();
+                TLzRenameTableAliasVisitor subVisitor = new TLzRenameTableAliasVisitor((TSelectSqlStatement)Sender);
+                subVisitor.TopSql = this.TopSql;
+                subVisitor.TableName = this.TableName;
+                subVisitor.OldAlias = this.OldAlias;
+                subVisitor.NewAlias = this.NewAlias;
+                subVisitor.IsPrefixAliasIfNotAlready = this.IsPrefixAliasIfNotAlready;
+                subVisitor.go();
             }
             return TIBoolean.tbTrue;
         }
@@ -384,13 +384,13 @@ namespace SqlRewrite
         {
             if (PExpr is TSelectSqlStatement)
             {
-                TLzRenameTableAliasVisitor TLzAST = new TLzRenameTableAliasVisitor((TSelectSqlStatement)PExpr);
-                TLzAST.TopSql = this.TopSql;
-                TLzAST.TableName = this.TableName;
-                TLzAST.OldAlias = this.OldAlias;
-                TLzAST.NewAlias = this.NewAlias;
-                TLzAST.IsPrefixAliasIfNotAlready = this.IsPrefixAliasIfNotAlready;
-                TLzAST.go();
+                TLzRenameTableAliasVisitor subVisitor = new TLzRenameTableAliasVisitor((TSelectSqlStatement)PExpr);
+                subVisitor.TopSql = this.TopSql;
+                subVisitor.TableName = this.TableName;
+                subVisitor.OldAlias = this.OldAlias;
+                subVisitor.NewAlias = this.NewAlias;
+                subVisitor.IsPrefixAliasIfNotAlready = this.IsPrefixAliasIfNotAlready;
+                subVisitor.go();
             }
             return TIBoolean.tbTrue;
         }
